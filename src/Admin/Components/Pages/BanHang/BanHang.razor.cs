@@ -764,7 +764,7 @@ namespace Admin.Components.Pages.BanHang
                     Sdt = CurrentOrder.ThongTinHoaDon.Sdt,
                 };
 
-                KhachHang? result1 = await apiService.PostAsync<KhachHang, KhachHang?>("KhachHang", _mapper.Map<KhachHang>(newKhachHang));
+                API.Models.KhachHang? result1 = await apiService.PostAsync<API.Models.KhachHang, API.Models.KhachHang?>("KhachHang", _mapper.Map<API.Models.KhachHang>(newKhachHang));
 
                 if (result1 != null)
                 {
