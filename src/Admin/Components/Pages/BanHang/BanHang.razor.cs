@@ -49,6 +49,7 @@ namespace Admin.Components.Pages.BanHang
             : null;
 
         private float DiscountPercent { get; set; } = 0;
+        private float DiscountMoney { get; set; } = 0;
 
         private float _CustomerPay = 0f;
         private float CustomerPay
@@ -72,7 +73,7 @@ namespace Admin.Components.Pages.BanHang
             }
         }
 
-        private float DiscountAmount => Subtotal * DiscountPercent / 100;
+        private float DiscountAmount => Subtotal * DiscountPercent / 100 + DiscountMoney;
 
         private float TotalAmount => Subtotal + ShippingFee - DiscountAmount; 
         private float DeficitAmount => TotalAmount - CustomerPay;
@@ -768,6 +769,7 @@ namespace Admin.Components.Pages.BanHang
 
                 if (result1 != null)
                 {
+                    CurrentOrder.Customer = _mapper.Map<KhachHangDTO>(result1);
                     await JS.InvokeVoidAsync("Swal.fire", new
                     {
                         icon = "success",
@@ -811,7 +813,7 @@ namespace Admin.Components.Pages.BanHang
                         Soluong = valuePair.SoLuongDat,
                         ThanhTien = valuePair.GiaGiam * valuePair.SoLuongDat,
                     };
-                    HoaDonChiTiet? result2 = await apiService.PostAsync<HoaDonChiTiet, HoaDonChiTiet?>("HoaDon", _mapper.Map<HoaDonChiTiet>(chiTietHoaDon));
+                    HoaDonChiTiet? result2 = await apiService.PostAsync<HoaDonChiTiet, HoaDonChiTiet?>("HoaDonChiTiet", _mapper.Map<HoaDonChiTiet>(chiTietHoaDon));
 
                     if (result2 == null)
                     {
@@ -886,6 +888,10 @@ namespace Admin.Components.Pages.BanHang
         private void HandleAddressSelected(DiaChiDTO diaChi)
         {
             CurrentOrder.Address = diaChi;
+            CurrentOrder.ThongTinHoaDon.TinhThanhPho = diaChi.TinhThanhPho;
+            CurrentOrder.ThongTinHoaDon.QuanHuyen = diaChi.QuanHuyen;
+            CurrentOrder.ThongTinHoaDon.XaPhuongThiTran = diaChi.XaPhuongThiTran;
+            CurrentOrder.ThongTinHoaDon.DiaChiCuThe = diaChi.DiaChiCuThe;
         }
 
         protected override async Task OnInitializedAsync()
@@ -897,7 +903,7 @@ namespace Admin.Components.Pages.BanHang
         private void OnTinhChanged(ChangeEventArgs e)
         {
             if (CurrentOrder.ThongTinHoaDon.TinhThanhPho != null) Tinh = CurrentOrder.ThongTinHoaDon.TinhThanhPho;
-            Tinh = e.Value?.ToString();
+            CurrentOrder.ThongTinHoaDon.TinhThanhPho = Tinh = e.Value?.ToString();
             var selectedTinh = TinhThanh.FirstOrDefault(t => t.Ten == Tinh);
             HuyenXa = selectedTinh?.Con ?? new List<DiaChiNhap>();
             XaPhuong = new List<DiaChiNhap>();
@@ -906,7 +912,7 @@ namespace Admin.Components.Pages.BanHang
         private void OnHuyenChanged(ChangeEventArgs e)
         {
             if (CurrentOrder.ThongTinHoaDon.QuanHuyen != null) Huyen = CurrentOrder.ThongTinHoaDon.QuanHuyen;
-            Huyen = e.Value?.ToString();
+            CurrentOrder.ThongTinHoaDon.QuanHuyen = Huyen = e.Value?.ToString();
             var selectedHuyen = HuyenXa.FirstOrDefault(h => h.Ten == Huyen);
             XaPhuong = selectedHuyen?.Con ?? new List<DiaChiNhap>();
         }
@@ -914,7 +920,7 @@ namespace Admin.Components.Pages.BanHang
         private void OnXaPhuongChanged(ChangeEventArgs e)
         {
             if (CurrentOrder.ThongTinHoaDon.XaPhuongThiTran != null) Phuong = CurrentOrder.ThongTinHoaDon.XaPhuongThiTran;
-            Phuong = e.Value?.ToString();
+            CurrentOrder.ThongTinHoaDon.XaPhuongThiTran = Phuong = e.Value?.ToString();
         }
 
         private void OnVoucherChange(ChangeEventArgs e)
@@ -923,16 +929,18 @@ namespace Admin.Components.Pages.BanHang
             var voucherFound = vouchers
                 .FirstOrDefault(v => v.Ten == selectedVoucher);
 
+            DiscountPercent = DiscountMoney = 0;
+            CurrentOrder.ThongTinHoaDon.GiamGiaId = voucherFound?.Id;
             if (voucherFound != null)
             {
                 if (voucherFound.PhanTramKhuyenMai != null && voucherFound.PhanTramKhuyenMai != 0)
                 {
-                    DiscountPercent = (voucherFound.PhanTramKhuyenMai ?? 0) * 0.1f;
+                    DiscountPercent = voucherFound.PhanTramKhuyenMai ?? 0;
                 }
 
                 if (voucherFound.SoTienKhuyenMai != null && voucherFound.SoTienKhuyenMai != 0)
                 {
-                    DiscountPercent = voucherFound.SoTienKhuyenMai ?? 0;
+                    DiscountMoney = voucherFound.SoTienKhuyenMai ?? 0;
                 }
             }
             else

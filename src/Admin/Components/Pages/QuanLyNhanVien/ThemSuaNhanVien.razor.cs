@@ -214,7 +214,9 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                     Ten = nv.Ten,
                     TrangThai = nv.TrangThai,
                     NgaySinh = nv.NgaySinh,
-                    NguoiDungId = nv.NguoiDungId
+                    NguoiDungId = nv.NguoiDungId,
+                    ChucVuId = nv.ChucVuId,
+                    NgayVaoLam = nv.NgayVaoLam
                 };
             }
         }

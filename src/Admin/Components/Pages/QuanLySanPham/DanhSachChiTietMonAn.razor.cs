@@ -286,6 +286,7 @@ namespace Admin.Components.Pages.QuanLySanPham
                             {
                                 try
                                 {
+                                    anh.ChiTietMonAnId = chiTiet.Id;
                                     var anhResult = await apiService.PostAsync<Anh, Anh>("Anh", _mapper.Map<Anh>(anh));
                                 }
                                 catch (Exception)

@@ -578,7 +578,7 @@ namespace Admin.Components.Pages.ThongKe
                       {
                           TenSanPham = g.Key,
                           Anh = g.First().DuongDanAnh,
-                          GiaTien = g.Sum(x => x.Gia * x.SoLuong),
+                          GiaTien = g.Sum(x => x.Gia),
                           TheLoai = string.Join(", ", g.Select(x => x.kc).Distinct()),
                           SoLuong = g.Sum(x => x.SoLuong)
 

@@ -1,0 +1,79 @@
+using API.Models;
+using Bunit;
+using Xunit;
+using Admin.Components.Pages.GiamGia;
+
+namespace Admin.Tests;
+
+public class QuanLyGiamGiaTests : AdminTest
+{
+    private static string[] Listed(IRenderedComponent<QuanLyGiamGia> cut) =>
+        cut.FindAll("tbody tr").Select(r => r.QuerySelector("td div div:last-child")!.TextContent.Trim()).ToArray();
+
+    [Fact]
+    public async Task ShowsAVoucherTheBackendHolds()
+    {
+        await Post("GiamGia", new GiamGia { Id = "TET2027", Ten = "Khuyến mãi Tết", PhanTramKhuyenMai = 15, Soluong = 100, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(30) });
+        var cut = Render<QuanLyGiamGia>();
+        cut.WaitForAssertion(() => Assert.Contains("TET2027", cut.Find("tbody").TextContent));
+        Assert.Contains("Khuyến mãi Tết", cut.Find("tbody").TextContent);
+        Assert.Contains("Hoạt động", cut.Find("tbody").TextContent);
+    }
+
+    [Fact]
+    public async Task VoucherCreatedThroughTheFormIsStoredAndListed()
+    {
+        var cut = Render<QuanLyGiamGia>();
+        Button(cut, "Tạo voucher").Click();
+        cut.Find("select").Change("fixed");
+        cut.Find("input[placeholder='Tên hiển thị']").Change("Giảm 30K");
+        cut.Find("input[placeholder='50000']").Change("30000");
+        cut.Find("input[placeholder='1000']").Change("50");
+        cut.FindAll("input[type=date]")[1].Change(DateTime.Today.AddDays(10).ToString("yyyy-MM-dd"));
+        cut.Find("form").Submit();
+
+        var stored = (await WaitFor<GiamGia>("GiamGia", 1)).Single();
+        Assert.Equal(("Giảm 30K", 30000f, null, 50, true), (stored.Ten, stored.SoTienKhuyenMai, stored.PhanTramKhuyenMai, stored.Soluong, stored.TrangThai));
+        Assert.False(string.IsNullOrEmpty(stored.Id));
+        cut.WaitForAssertion(() => Assert.Equal(["Giảm 30K"], Listed(cut)));
+        Assert.Contains("Hoạt động", cut.Find("tbody").TextContent);
+    }
+
+    [Fact]
+    public async Task TabsFollowTheStatusRulesAndSearchMatchesCodeOrName()
+    {
+        await Post("GiamGia", new GiamGia { Id = "ACTIVE1", Ten = "Đang chạy", PhanTramKhuyenMai = 5, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(3) });
+        await Post("GiamGia", new GiamGia { Id = "OLD1", Ten = "Đã qua", PhanTramKhuyenMai = 5, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(-1) });
+        await Post("GiamGia", new GiamGia { Id = "DRAFT1", Ten = "Bản nháp", PhanTramKhuyenMai = 5, TrangThai = false, NgayKetThuc = DateTime.Today.AddDays(-1) });
+        var cut = Render<QuanLyGiamGia>();
+        cut.WaitForAssertion(() => Assert.Equal(3, Listed(cut).Length));
+
+        Button(cut, "Hoạt động").Click();
+        Assert.Equal(["Đang chạy"], Listed(cut));
+        Button(cut, "Hết hạn").Click();
+        Assert.Equal(["Đã qua"], Listed(cut));
+        Button(cut, "Nháp").Click();
+        Assert.Equal(["Bản nháp"], Listed(cut));
+
+        Button(cut, "Tất cả").Click();
+        cut.Find("input[placeholder='Tìm kiếm voucher...']").Input("old");
+        Assert.Equal(["Đã qua"], Listed(cut));
+        cut.Find("input[placeholder='Tìm kiếm voucher...']").Input("nháp");
+        Assert.Equal(["Bản nháp"], Listed(cut));
+    }
+
+    [Fact]
+    public async Task EditKeepsTheVoucherCode()
+    {
+        await Post("GiamGia", new GiamGia { Id = "SUMMER", Ten = "Hè", PhanTramKhuyenMai = 10, Soluong = 20, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(3) });
+        var cut = Render<QuanLyGiamGia>();
+        cut.WaitForAssertion(() => Button(cut, "Sửa").Click());
+        cut.Find("input[placeholder='Tên hiển thị']").Change("Hè rực rỡ");
+        cut.Find("input[placeholder='20']").Change("25");
+        cut.Find("form").Submit();
+
+        cut.WaitForAssertion(() => Assert.Equal(["Hè rực rỡ"], Listed(cut)));
+        var stored = (await Get<GiamGia>("GiamGia")).Single();
+        Assert.Equal(("SUMMER", "Hè rực rỡ", 25), (stored.Id, stored.Ten, stored.PhanTramKhuyenMai));
+    }
+}
