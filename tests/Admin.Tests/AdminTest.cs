@@ -59,6 +59,21 @@ public abstract class AdminTest : BunitContext, IAsyncLifetime
         throw new TimeoutException($"{resource}: fewer than {count}");
     }
 
+    // Renders the page and waits for the render that follows its first backend read.
+    protected IRenderedComponent<T> RenderLoaded<T>() where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        var cut = Render<T>();
+        try
+        {
+            cut.WaitForState(() => cut.RenderCount >= 2, TimeSpan.FromSeconds(2));
+        }
+        catch (Bunit.Extensions.WaitForHelpers.WaitForFailedException)
+        {
+            // the read finished before the first render
+        }
+        return cut;
+    }
+
     protected static IElement Button<T>(IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent =>
         cut.FindAll("button").First(b => b.TextContent.Trim() == text);
 }

@@ -17,7 +17,7 @@ public class BanHangTests : AdminTest
 
     private IRenderedComponent<BanHangPage> OrderWithProduct(int quantity)
     {
-        var cut = Render<BanHangPage>();
+        var cut = RenderLoaded<BanHangPage>();
         cut.FindAll(".create-order-btn")[0].Click();
         cut.Find(".add-btn").Click();
         cut.WaitForElement("input.qty").Change(quantity.ToString());
@@ -51,7 +51,7 @@ public class BanHangTests : AdminTest
     public async Task ConfirmChecksEachMissingPartBeforeStoring()
     {
         await SeedProduct();
-        var cut = Render<BanHangPage>();
+        var cut = RenderLoaded<BanHangPage>();
         cut.FindAll(".create-order-btn")[0].Click();
         cut.Find(".confirm-btn").Click();
         cut.WaitForAssertion(() => Assert.Contains("Đơn hàng chưa được thêm sản phẩm.", SwalMessages().Last()));

@@ -14,7 +14,7 @@ public class QuanLyGiamGiaTests : AdminTest
     public async Task ShowsAVoucherTheBackendHolds()
     {
         await Post("GiamGia", new GiamGia { Id = "TET2027", Ten = "Khuyến mãi Tết", PhanTramKhuyenMai = 15, Soluong = 100, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(30) });
-        var cut = Render<QuanLyGiamGia>();
+        var cut = RenderLoaded<QuanLyGiamGia>();
         cut.WaitForAssertion(() => Assert.Contains("TET2027", cut.Find("tbody").TextContent));
         Assert.Contains("Khuyến mãi Tết", cut.Find("tbody").TextContent);
         Assert.Contains("Hoạt động", cut.Find("tbody").TextContent);
@@ -23,7 +23,7 @@ public class QuanLyGiamGiaTests : AdminTest
     [Fact]
     public async Task VoucherCreatedThroughTheFormIsStoredAndListed()
     {
-        var cut = Render<QuanLyGiamGia>();
+        var cut = RenderLoaded<QuanLyGiamGia>();
         Button(cut, "Tạo voucher").Click();
         cut.Find("select").Change("fixed");
         cut.Find("input[placeholder='Tên hiển thị']").Change("Giảm 30K");
@@ -45,7 +45,7 @@ public class QuanLyGiamGiaTests : AdminTest
         await Post("GiamGia", new GiamGia { Id = "ACTIVE1", Ten = "Đang chạy", PhanTramKhuyenMai = 5, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(3) });
         await Post("GiamGia", new GiamGia { Id = "OLD1", Ten = "Đã qua", PhanTramKhuyenMai = 5, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(-1) });
         await Post("GiamGia", new GiamGia { Id = "DRAFT1", Ten = "Bản nháp", PhanTramKhuyenMai = 5, TrangThai = false, NgayKetThuc = DateTime.Today.AddDays(-1) });
-        var cut = Render<QuanLyGiamGia>();
+        var cut = RenderLoaded<QuanLyGiamGia>();
         cut.WaitForAssertion(() => Assert.Equal(3, Listed(cut).Length));
 
         Button(cut, "Hoạt động").Click();
@@ -66,7 +66,7 @@ public class QuanLyGiamGiaTests : AdminTest
     public async Task EditKeepsTheVoucherCode()
     {
         await Post("GiamGia", new GiamGia { Id = "SUMMER", Ten = "Hè", PhanTramKhuyenMai = 10, Soluong = 20, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(3) });
-        var cut = Render<QuanLyGiamGia>();
+        var cut = RenderLoaded<QuanLyGiamGia>();
         cut.WaitForAssertion(() => Button(cut, "Sửa").Click());
         cut.Find("input[placeholder='Tên hiển thị']").Change("Hè rực rỡ");
         cut.Find("input[placeholder='20']").Change("25");
