@@ -21,6 +21,7 @@ public abstract class AdminTest : BunitContext, IAsyncLifetime
         Api = new HttpClient { BaseAddress = new Uri(url) };
         Services.AddAdminServices(url);
         JSInterop.Mode = JSRuntimeMode.Loose;
+        DefaultWaitTimeout = TimeSpan.FromSeconds(5);
         SwalAnswers(true);
     }
 
@@ -72,6 +73,17 @@ public abstract class AdminTest : BunitContext, IAsyncLifetime
             // the read finished before the first render
         }
         return cut;
+    }
+
+    // Waits until the component has not rendered for a moment.
+    protected static void Settle<T>(IRenderedComponent<T> cut) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        int seen;
+        do
+        {
+            seen = cut.RenderCount;
+            Thread.Sleep(200);
+        } while (seen != cut.RenderCount);
     }
 
     protected static IElement Button<T>(IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent =>

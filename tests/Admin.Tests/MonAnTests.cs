@@ -1,0 +1,111 @@
+using API.Models;
+using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
+using Xunit;
+using Admin.Components.Pages.QuanLySanPham;
+
+namespace Admin.Tests;
+
+public class MonAnTests : AdminTest
+{
+    private async Task<TheLoai> SeedDish()
+    {
+        await Post("MonAn", new MonAn { Id = "BANHMI", Ten = "Bánh mì", Mota = "Giòn", TrangThai = true });
+        return await Post("TheLoai", new TheLoai { Ten = "Bánh" });
+    }
+
+    private IRenderedComponent<DanhSachChiTietMonAn> RenderDish() =>
+        Render<DanhSachChiTietMonAn>(p => p.Add(x => x.MonAnId, "BANHMI")).Also(cut => cut.WaitForElement(".details-grid"));
+
+    // Opens ThemChiTietMonAn and waits for its three renders: at its first read, when its lists are in, when its start is done.
+    private static async Task OpenDetailForm(IRenderedComponent<DanhSachChiTietMonAn> cut)
+    {
+        await Button(cut, "Thêm chi tiết").ClickAsync(new());
+        var form = cut.FindComponent<ThemChiTietMonAn>();
+        form.WaitForState(() => form.RenderCount >= 3);
+        Settle(cut);
+    }
+
+    [Fact]
+    public async Task DetailAddedWithAnImageIsStoredAndShownWithIt()
+    {
+        var theLoai = await SeedDish();
+        var cut = RenderDish();
+        await OpenDetailForm(cut);
+        await cut.FindAll(".form-section select")[0].ChangeAsync(new() { Value = theLoai.Id.ToString() });
+        await cut.Find("input[placeholder='Số lượng']").ChangeAsync(new() { Value = "12" });
+        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary([137, 80, 78, 71], "banhmi.png"));
+        cut.WaitForElement(".image-gallery img");
+        await cut.Find(".form-section .btn-success").ClickAsync(new());
+
+        var chiTiet = (await WaitFor<ChiTietMonAn>("ChiTietMonAn", 1)).Single();
+        var anh = (await WaitFor<Anh>("Anh", 1)).Single();
+        Assert.Equal(("BANHMI", theLoai.Id, 12, true), (chiTiet.MonAnId, chiTiet.TheLoaiId, chiTiet.Soluong, chiTiet.TrangThai));
+        Assert.Equal(chiTiet.Id, anh.ChiTietMonAnId);
+        Assert.True(File.Exists(Path.Combine("wwwroot/uploads", anh.Ten)));
+
+        var reopened = RenderDish();
+        reopened.WaitForAssertion(() => Assert.Equal(anh.DuongDan, reopened.Find(".detail-images img").GetAttribute("src")));
+        Assert.Contains("Thể loại: Bánh", reopened.Find(".detail-card").TextContent.Replace("\n", " ").Replace("  ", ""));
+    }
+
+    [Fact]
+    public async Task DishEditIsStoredOnSaveAndRestoredOnCancel()
+    {
+        await SeedDish();
+        var cut = RenderDish();
+        await Button(cut, "Chỉnh sửa").ClickAsync(new());
+        await cut.Find(".product-title-input").ChangeAsync(new() { Value = "Bánh mì pate" });
+        await Button(cut, "Lưu").ClickAsync(new());
+        cut.WaitForAssertion(() => Assert.Equal("Bánh mì pate", cut.Find(".product-title").TextContent));
+        Assert.Equal("Bánh mì pate", (await Get<MonAn>("MonAn")).Single().Ten);
+
+        await Button(cut, "Chỉnh sửa").ClickAsync(new());
+        await cut.Find(".product-title-input").ChangeAsync(new() { Value = "Sai tên" });
+        await cut.Find(".form-textarea").ChangeAsync(new() { Value = "Sai mô tả" });
+        await Button(cut, "Hủy").ClickAsync(new());
+        Assert.Equal(("Bánh mì pate", "Giòn"), (cut.Find(".product-title").TextContent, cut.Find(".product-description").TextContent));
+        Assert.Equal("Bánh mì pate", (await Get<MonAn>("MonAn")).Single().Ten);
+    }
+
+    [Fact]
+    public async Task StatusSwitchOfADetailIsStored()
+    {
+        var theLoai = await SeedDish();
+        await Post("ChiTietMonAn", new ChiTietMonAn { MonAnId = "BANHMI", TheLoaiId = theLoai.Id, Soluong = 5, TrangThai = true, Gia = 20000 });
+        JSInterop.Setup<bool>("confirm", _ => true).SetResult(true);
+        var cut = RenderDish();
+        cut.WaitForElement(".detail-card");
+        Button(cut, "Đổi trạng thái").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("Đổi trạng thái thành công!", cut.Markup));
+        var stored = (await Get<ChiTietMonAn>("ChiTietMonAn")).Single();
+        Assert.Equal((false, 20000f, 5), (stored.TrangThai, stored.Gia, stored.Soluong));
+    }
+
+    [Fact]
+    public async Task NewCategoryThroughThePlusModalNeedsAName()
+    {
+        await SeedDish();
+        var cut = RenderDish();
+        await OpenDetailForm(cut);
+        await cut.Find(".btn-add").ClickAsync(new());
+        await cut.Find(".modal-box .btn-primary").ClickAsync(new());
+        Assert.Equal("❌ Lỗi khi thêm TheLoai", cut.Find(".success-message").TextContent);
+        Assert.Single(await Get<TheLoai>("TheLoai"));
+
+        await cut.Find(".modal-box input").ChangeAsync(new() { Value = "Bánh ngọt" });
+        await cut.Find(".modal-box .btn-primary").ClickAsync(new());
+        cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".form-section select")[0].QuerySelectorAll("option"), o => o.TextContent == "Bánh ngọt"));
+        Assert.Contains(await Get<TheLoai>("TheLoai"), t => t.Ten == "Bánh ngọt");
+    }
+}
+
+internal static class Fluent
+{
+    public static T Also<T>(this T value, Action<T> action)
+    {
+        action(value);
+        return value;
+    }
+}
