@@ -60,7 +60,7 @@ public abstract class AdminTest : BunitContext, IAsyncLifetime
         throw new TimeoutException($"{resource}: fewer than {count}");
     }
 
-    // Renders the page and waits for the render that follows its first backend read.
+    // Renders the page and waits for the render that follows its first backend read, and for any after it.
     protected IRenderedComponent<T> RenderLoaded<T>() where T : Microsoft.AspNetCore.Components.IComponent
     {
         var cut = Render<T>();
@@ -72,6 +72,7 @@ public abstract class AdminTest : BunitContext, IAsyncLifetime
         {
             // the read finished before the first render
         }
+        Settle(cut);
         return cut;
     }
 

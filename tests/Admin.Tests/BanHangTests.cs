@@ -15,13 +15,13 @@ public class BanHangTests : AdminTest
 
     private static string Money(float amount) => string.Format("{0:N0} VND", amount);
 
-    private IRenderedComponent<BanHangPage> OrderWithProduct(int quantity)
+    private async Task<IRenderedComponent<BanHangPage>> OrderWithProduct(int quantity)
     {
         var cut = RenderLoaded<BanHangPage>();
-        cut.FindAll(".create-order-btn")[0].Click();
-        cut.Find(".add-btn").Click();
-        cut.WaitForElement("input.qty").Change(quantity.ToString());
-        cut.Find("button.add").Click();
+        await cut.FindAll(".create-order-btn")[0].ClickAsync(new());
+        await cut.Find(".add-btn").ClickAsync(new());
+        await cut.WaitForElement("input.qty").ChangeAsync(quantity.ToString());
+        await cut.Find("button.add").ClickAsync(new());
         return cut;
     }
 
@@ -30,10 +30,10 @@ public class BanHangTests : AdminTest
     {
         await SeedProduct();
         var voucher = await Post("GiamGia", new GiamGia { Ten = "GIAM10", PhanTramKhuyenMai = 10, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(5) });
-        var cut = OrderWithProduct(2);
-        cut.Find("#voucher").Change("GIAM10");
-        cut.Find(".pay-input").Change("100000");
-        cut.Find(".confirm-btn").Click();
+        var cut = await OrderWithProduct(2);
+        await cut.Find("#voucher").ChangeAsync("GIAM10");
+        await cut.Find(".pay-input").ChangeAsync("100000");
+        await cut.Find(".confirm-btn").ClickAsync(new());
 
         var hoaDon = (await WaitFor<HoaDon>("HoaDon", 1)).Single();
         var khachHang = (await Get<KhachHang>("KhachHang")).Single();
@@ -45,6 +45,7 @@ public class BanHangTests : AdminTest
         Assert.Contains("Hoàn Thành", hoaDon.TrangThai);
         Assert.Equal((hoaDon.Id, "PHO", 2, 90000f, true), (line.HoaDonId, line.MonAnId, line.Soluong, line.ThanhTien, line.TrangThai));
         cut.WaitForAssertion(() => Assert.Contains("Đơn hàng đã được ghi nhận.", string.Join("|", SwalMessages())));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".order-tab")));
     }
 
     [Fact]
@@ -52,34 +53,34 @@ public class BanHangTests : AdminTest
     {
         await SeedProduct();
         var cut = RenderLoaded<BanHangPage>();
-        cut.FindAll(".create-order-btn")[0].Click();
-        cut.Find(".confirm-btn").Click();
+        await cut.FindAll(".create-order-btn")[0].ClickAsync(new());
+        await cut.Find(".confirm-btn").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Contains("Đơn hàng chưa được thêm sản phẩm.", SwalMessages().Last()));
 
-        cut.Find(".add-btn").Click();
-        cut.WaitForElement("button.add").Click();
-        cut.Find("#GiaoHang").Change(true);
-        void ConfirmSays(string message)
+        await cut.Find(".add-btn").ClickAsync(new());
+        await cut.WaitForElement("button.add").ClickAsync(new());
+        await cut.Find("#GiaoHang").ChangeAsync(true);
+        async Task ConfirmSays(string message)
         {
-            cut.Find(".confirm-btn").Click();
+            await cut.Find(".confirm-btn").ClickAsync(new());
             cut.WaitForAssertion(() => Assert.Contains(message, SwalMessages().Last()));
         }
-        ConfirmSays("Chưa nhập thông tin người nhận");
-        cut.Find(".receiver-name-input").Change("Lan");
-        cut.Find(".receiver-phone-input").Change("12ab");
-        ConfirmSays("Số điện thoại không hợp lệ");
-        cut.Find(".receiver-phone-input").Change("0912345678");
-        ConfirmSays("Chưa chọn địa chỉ khu vực");
-        cut.Find("#TinhThanh").Change("Thành phố Hà Nội");
-        cut.Find("#QuanHuyen").Change("Quận Ba Đình");
-        cut.Find("#XaPhuongThiTran").Change("Phường Phúc Xá");
-        ConfirmSays("Địa chỉ cụ thể chưa thêm");
-        cut.Find(".address-detail-input").Change("12 Phố Quán Thánh");
-        ConfirmSays("Khách còn thiếu " + Money(65000));
+        await ConfirmSays("Chưa nhập thông tin người nhận");
+        await cut.Find(".receiver-name-input").ChangeAsync("Lan");
+        await cut.Find(".receiver-phone-input").ChangeAsync("12ab");
+        await ConfirmSays("Số điện thoại không hợp lệ");
+        await cut.Find(".receiver-phone-input").ChangeAsync("0912345678");
+        await ConfirmSays("Chưa chọn địa chỉ khu vực");
+        await cut.Find("#TinhThanh").ChangeAsync("Thành phố Hà Nội");
+        await cut.Find("#QuanHuyen").ChangeAsync("Quận Ba Đình");
+        await cut.Find("#XaPhuongThiTran").ChangeAsync("Phường Phúc Xá");
+        await ConfirmSays("Địa chỉ cụ thể chưa thêm");
+        await cut.Find(".address-detail-input").ChangeAsync("12 Phố Quán Thánh");
+        await ConfirmSays("Khách còn thiếu " + Money(65000));
         Assert.Empty(await Get<HoaDon>("HoaDon"));
 
-        cut.Find(".pay-input").Change("65000");
-        cut.Find(".confirm-btn").Click();
+        await cut.Find(".pay-input").ChangeAsync("65000");
+        await cut.Find(".confirm-btn").ClickAsync(new());
         Assert.Equal(65000, (await WaitFor<HoaDon>("HoaDon", 1)).Single().TongTienSauKhiGiam);
     }
 
@@ -87,14 +88,14 @@ public class BanHangTests : AdminTest
     public async Task QuantityNeverExceedsStock()
     {
         await SeedProduct(stock: 3);
-        var cut = OrderWithProduct(2);
-        cut.Find(".increase-btn").Click();
-        cut.Find(".increase-btn").Click();
+        var cut = await OrderWithProduct(2);
+        await cut.Find(".increase-btn").ClickAsync(new());
+        await cut.Find(".increase-btn").ClickAsync(new());
         Assert.Equal("3", cut.Find(".qty-input").GetAttribute("value"));
         Assert.Contains("Số lượng sản phẩm tối đa", SwalMessages().Last());
 
-        cut.Find("input.qty").Change("2");
-        cut.Find("button.add").Click();
+        await cut.Find("input.qty").ChangeAsync("2");
+        await cut.Find("button.add").ClickAsync(new());
         Assert.Equal("3", cut.Find(".qty-input").GetAttribute("value"));
     }
 
@@ -104,11 +105,11 @@ public class BanHangTests : AdminTest
         await SeedProduct();
         await Post("GiamGia", new GiamGia { Ten = "PT20", PhanTramKhuyenMai = 20, TrangThai = true });
         await Post("GiamGia", new GiamGia { Ten = "TRU50K", SoTienKhuyenMai = 50000, TrangThai = true });
-        var cut = OrderWithProduct(4);
+        var cut = await OrderWithProduct(4);
 
-        cut.Find("#voucher").Change("PT20");
+        await cut.Find("#voucher").ChangeAsync("PT20");
         Assert.Equal(Money(144000), cut.Find(".order-row.total span:last-child").TextContent);
-        cut.Find("#voucher").Change("TRU50K");
+        await cut.Find("#voucher").ChangeAsync("TRU50K");
         Assert.Equal(Money(130000), cut.Find(".order-row.total span:last-child").TextContent);
     }
 }

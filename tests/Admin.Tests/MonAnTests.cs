@@ -15,7 +15,7 @@ public class MonAnTests : AdminTest
     }
 
     private IRenderedComponent<DanhSachChiTietMonAn> RenderDish() =>
-        Render<DanhSachChiTietMonAn>(p => p.Add(x => x.MonAnId, "BANHMI")).Also(cut => cut.WaitForElement(".details-grid"));
+        Render<DanhSachChiTietMonAn>(p => p.Add(x => x.MonAnId, "BANHMI")).Also(cut => cut.WaitForElement(".details-grid")).Also(Settle);
 
     // Opens ThemChiTietMonAn and waits for its three renders: at its first read, when its lists are in, when its start is done.
     private static async Task OpenDetailForm(IRenderedComponent<DanhSachChiTietMonAn> cut)
@@ -76,7 +76,7 @@ public class MonAnTests : AdminTest
         JSInterop.Setup<bool>("confirm", _ => true).SetResult(true);
         var cut = RenderDish();
         cut.WaitForElement(".detail-card");
-        Button(cut, "Đổi trạng thái").Click();
+        await Button(cut, "Đổi trạng thái").ClickAsync(new());
 
         cut.WaitForAssertion(() => Assert.Contains("Đổi trạng thái thành công!", cut.Markup));
         var stored = (await Get<ChiTietMonAn>("ChiTietMonAn")).Single();

@@ -24,13 +24,13 @@ public class QuanLyGiamGiaTests : AdminTest
     public async Task VoucherCreatedThroughTheFormIsStoredAndListed()
     {
         var cut = RenderLoaded<QuanLyGiamGia>();
-        Button(cut, "Tạo voucher").Click();
-        cut.Find("select").Change("fixed");
-        cut.Find("input[placeholder='Tên hiển thị']").Change("Giảm 30K");
-        cut.Find("input[placeholder='50000']").Change("30000");
-        cut.Find("input[placeholder='1000']").Change("50");
-        cut.FindAll("input[type=date]")[1].Change(DateTime.Today.AddDays(10).ToString("yyyy-MM-dd"));
-        cut.Find("form").Submit();
+        await Button(cut, "Tạo voucher").ClickAsync(new());
+        await cut.Find("select").ChangeAsync("fixed");
+        await cut.Find("input[placeholder='Tên hiển thị']").ChangeAsync("Giảm 30K");
+        await cut.Find("input[placeholder='50000']").ChangeAsync("30000");
+        await cut.Find("input[placeholder='1000']").ChangeAsync("50");
+        await cut.FindAll("input[type=date]")[1].ChangeAsync(DateTime.Today.AddDays(10).ToString("yyyy-MM-dd"));
+        await cut.Find("form").SubmitAsync(new());
 
         var stored = (await WaitFor<GiamGia>("GiamGia", 1)).Single();
         Assert.Equal(("Giảm 30K", 30000f, null, 50, true), (stored.Ten, stored.SoTienKhuyenMai, stored.PhanTramKhuyenMai, stored.Soluong, stored.TrangThai));
@@ -48,17 +48,17 @@ public class QuanLyGiamGiaTests : AdminTest
         var cut = RenderLoaded<QuanLyGiamGia>();
         cut.WaitForAssertion(() => Assert.Equal(3, Listed(cut).Length));
 
-        Button(cut, "Hoạt động").Click();
+        await Button(cut, "Hoạt động").ClickAsync(new());
         Assert.Equal(["Đang chạy"], Listed(cut));
-        Button(cut, "Hết hạn").Click();
+        await Button(cut, "Hết hạn").ClickAsync(new());
         Assert.Equal(["Đã qua"], Listed(cut));
-        Button(cut, "Nháp").Click();
+        await Button(cut, "Nháp").ClickAsync(new());
         Assert.Equal(["Bản nháp"], Listed(cut));
 
-        Button(cut, "Tất cả").Click();
-        cut.Find("input[placeholder='Tìm kiếm voucher...']").Input("old");
+        await Button(cut, "Tất cả").ClickAsync(new());
+        await cut.Find("input[placeholder='Tìm kiếm voucher...']").InputAsync("old");
         Assert.Equal(["Đã qua"], Listed(cut));
-        cut.Find("input[placeholder='Tìm kiếm voucher...']").Input("nháp");
+        await cut.Find("input[placeholder='Tìm kiếm voucher...']").InputAsync("nháp");
         Assert.Equal(["Bản nháp"], Listed(cut));
     }
 
@@ -67,10 +67,10 @@ public class QuanLyGiamGiaTests : AdminTest
     {
         await Post("GiamGia", new GiamGia { Id = "SUMMER", Ten = "Hè", PhanTramKhuyenMai = 10, Soluong = 20, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(3) });
         var cut = RenderLoaded<QuanLyGiamGia>();
-        cut.WaitForAssertion(() => Button(cut, "Sửa").Click());
-        cut.Find("input[placeholder='Tên hiển thị']").Change("Hè rực rỡ");
-        cut.Find("input[placeholder='20']").Change("25");
-        cut.Find("form").Submit();
+        await Button(cut, "Sửa").ClickAsync(new());
+        await cut.Find("input[placeholder='Tên hiển thị']").ChangeAsync("Hè rực rỡ");
+        await cut.Find("input[placeholder='20']").ChangeAsync("25");
+        await cut.Find("form").SubmitAsync(new());
 
         cut.WaitForAssertion(() => Assert.Equal(["Hè rực rỡ"], Listed(cut)));
         var stored = (await Get<GiamGia>("GiamGia")).Single();

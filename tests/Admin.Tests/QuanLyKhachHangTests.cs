@@ -21,14 +21,14 @@ public class QuanLyKhachHangTests : AdminTest
     public async Task CustomerAddedThroughTheFormIsStoredAndListed()
     {
         var cut = RenderLoaded<QuanLyKhachHang>();
-        Button(cut, "Thêm khách hàng").Click();
-        cut.Find("input[placeholder='Nhập họ']").Change("Nguyễn Văn");
-        cut.Find("input[placeholder='Nhập tên']").Change("Hùng");
-        cut.Find("input[placeholder='Nhập số điện thoại']").Change("0901234567");
-        cut.Find("input[placeholder='Nhập email']").Change("hung@gmail.com");
-        cut.Find("input[type=date]").Change("1990-05-20");
-        cut.Find("textarea").Change("Khách quen");
-        cut.Find("form").Submit();
+        await Button(cut, "Thêm khách hàng").ClickAsync(new());
+        await cut.Find("input[placeholder='Nhập họ']").ChangeAsync("Nguyễn Văn");
+        await cut.Find("input[placeholder='Nhập tên']").ChangeAsync("Hùng");
+        await cut.Find("input[placeholder='Nhập số điện thoại']").ChangeAsync("0901234567");
+        await cut.Find("input[placeholder='Nhập email']").ChangeAsync("hung@gmail.com");
+        await cut.Find("input[type=date]").ChangeAsync("1990-05-20");
+        await cut.Find("textarea").ChangeAsync("Khách quen");
+        await cut.Find("form").SubmitAsync(new());
 
         var stored = (await WaitFor<KhachHangModel>("KhachHang", 1)).Single();
         Assert.Equal(("Nguyễn Văn", "Hùng", "0901234567", "hung@gmail.com", "Khách quen", new DateTime(1990, 5, 20)),
@@ -43,14 +43,14 @@ public class QuanLyKhachHangTests : AdminTest
         var cut = RenderLoaded<QuanLyKhachHang>();
         cut.WaitForAssertion(() => Assert.Equal(2, Listed(cut).Length));
 
-        cut.Find("input[type=text]").Input("0912");
+        await cut.Find("input[type=text]").InputAsync("0912");
         Assert.Equal(["Lê Bình"], Listed(cut));
-        cut.Find("input[type=text]").Input("shop.vn");
+        await cut.Find("input[type=text]").InputAsync("shop.vn");
         Assert.Equal(["Trần An"], Listed(cut));
-        cut.Find("input[type=text]").Input("");
-        cut.Find("select").Change("false");
+        await cut.Find("input[type=text]").InputAsync("");
+        await cut.Find("select").ChangeAsync("false");
         Assert.Equal(["Lê Bình"], Listed(cut));
-        Button(cut, "Đặt lại").Click();
+        await Button(cut, "Đặt lại").ClickAsync(new());
         Assert.Equal(2, Listed(cut).Length);
     }
 
@@ -60,13 +60,13 @@ public class QuanLyKhachHangTests : AdminTest
         await Seed();
         var cut = RenderLoaded<QuanLyKhachHang>();
         cut.WaitForAssertion(() => Assert.Equal(2, Listed(cut).Length));
-        cut.FindAll("tbody tr")[0].QuerySelectorAll("button")[0].Click();
-        cut.Find("input[placeholder='Nhập tên']").Change("An2");
-        cut.Find("form").Submit();
+        await cut.FindAll("tbody tr")[0].QuerySelectorAll("button")[0].ClickAsync(new());
+        await cut.Find("input[placeholder='Nhập tên']").ChangeAsync("An2");
+        await cut.Find("form").SubmitAsync(new());
         Assert.Contains("Họ hoặc tên chứa ký tự đặc biệt", SwalMessages().Last());
 
-        cut.Find("input[placeholder='Nhập tên']").Change("Ánh");
-        cut.Find("form").Submit();
+        await cut.Find("input[placeholder='Nhập tên']").ChangeAsync("Ánh");
+        await cut.Find("form").SubmitAsync(new());
         cut.WaitForAssertion(() => Assert.Contains("Trần Ánh", Listed(cut)));
         var stored = (await Get<KhachHangModel>("KhachHang")).Single(k => k.Ho == "Trần");
         Assert.Equal(("Ánh", "0987000111", true), (stored.Ten, stored.Sdt, stored.TrangThai));
@@ -80,12 +80,12 @@ public class QuanLyKhachHangTests : AdminTest
         cut.WaitForAssertion(() => Assert.Equal(2, Listed(cut).Length));
 
         SwalAnswers(false);
-        Button(cut, "Đổi trạng thái").Click();
+        await Button(cut, "Đổi trạng thái").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Contains("Không có thay đổi nào được thực hiện.", SwalMessages().Last()));
         Assert.True((await Get<KhachHangModel>("KhachHang")).Single(k => k.Ten == "An").TrangThai);
 
         SwalAnswers(true);
-        Button(cut, "Đổi trạng thái").Click();
+        await Button(cut, "Đổi trạng thái").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Contains("Đổi trạng thái khách hàng thành công.", SwalMessages().Last()));
         Assert.False((await Get<KhachHangModel>("KhachHang")).Single(k => k.Ten == "An").TrangThai);
     }

@@ -26,16 +26,16 @@ public class QuanLyNhanVienTests : AdminTest
         return cut;
     }
 
-    private void OpenAddForm(IRenderedComponent<QuanLyNhanVienPage> cut, Guid chucVuId, string ho, string ten, string sdt, string gmail, string ngaySinh)
+    private async Task OpenAddForm(IRenderedComponent<QuanLyNhanVienPage> cut, Guid chucVuId, string ho, string ten, string sdt, string gmail, string ngaySinh)
     {
-        Button(cut, "Thêm Nhân Viên").Click();
+        await Button(cut, "Thêm Nhân Viên").ClickAsync(new());
         cut.WaitForElement($"option[value='{chucVuId}']");
-        cut.Find("input[placeholder='Nhập họ']").Change(ho);
-        cut.Find("input[placeholder='Nhập tên']").Change(ten);
-        cut.Find("input[placeholder='Nhập số điện thoại']").Change(sdt);
-        cut.Find("input[placeholder='Nhập email']").Change(gmail);
-        cut.Find("input[type=date]").Change(ngaySinh);
-        cut.Find(".modal select").Change(chucVuId.ToString());
+        await cut.Find("input[placeholder='Nhập họ']").ChangeAsync(ho);
+        await cut.Find("input[placeholder='Nhập tên']").ChangeAsync(ten);
+        await cut.Find("input[placeholder='Nhập số điện thoại']").ChangeAsync(sdt);
+        await cut.Find("input[placeholder='Nhập email']").ChangeAsync(gmail);
+        await cut.Find("input[type=date]").ChangeAsync(ngaySinh);
+        await cut.Find(".modal select").ChangeAsync(chucVuId.ToString());
     }
 
     [Fact]
@@ -44,8 +44,8 @@ public class QuanLyNhanVienTests : AdminTest
         await SeedEmployee();
         var chucVu = await Post("ChucVu", new ChucVu { Ten = "Thu ngân" });
         var cut = RenderListed();
-        OpenAddForm(cut, chucVu.Id, "Đỗ", "Mai", "0977111222", "mai@shop.vn", "1999-09-09");
-        cut.Find("form").Submit();
+        await OpenAddForm(cut, chucVu.Id, "Đỗ", "Mai", "0977111222", "mai@shop.vn", "1999-09-09");
+        await cut.Find("form").SubmitAsync(new());
 
         var nguoiDung = (await WaitFor<NguoiDung>("NguoiDung", 2)).Single(x => x.Ten == "Mai");
         var nhanVien = (await WaitFor<NhanVien>("NhanVien", 2)).Single(x => x.NguoiDungId == nguoiDung.Id);
@@ -71,10 +71,10 @@ public class QuanLyNhanVienTests : AdminTest
         };
         foreach (var (ho, ten, sdt, gmail, ngaySinh, message) in cases)
         {
-            OpenAddForm(cut, chucVu.Id, ho, ten, sdt, gmail, ngaySinh);
-            cut.Find("form").Submit();
+            await OpenAddForm(cut, chucVu.Id, ho, ten, sdt, gmail, ngaySinh);
+            await cut.Find("form").SubmitAsync(new());
             Assert.Contains(message, SwalMessages().Last());
-            Button(cut, "Hủy").Click();
+            await Button(cut, "Hủy").ClickAsync(new());
             cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".modal")));
         }
         Assert.Single(await Get<NguoiDung>("NguoiDung"));
@@ -86,9 +86,9 @@ public class QuanLyNhanVienTests : AdminTest
     {
         var (chucVu, _, nhanVien) = await SeedEmployee();
         var cut = RenderListed();
-        Button(cut, "Sửa").Click();
-        cut.Find("input[placeholder='Nhập tên']").Change("Cường Quốc");
-        cut.Find("form").Submit();
+        await Button(cut, "Sửa").ClickAsync(new());
+        await cut.Find("input[placeholder='Nhập tên']").ChangeAsync("Cường Quốc");
+        await cut.Find("form").SubmitAsync(new());
 
         cut.WaitForAssertion(() => Assert.Contains("Thành công Sửa nhân viên thành công.", SwalMessages()));
         Assert.Equal("Cường Quốc", (await Get<NguoiDung>("NguoiDung")).Single().Ten);
@@ -102,7 +102,7 @@ public class QuanLyNhanVienTests : AdminTest
     {
         await SeedEmployee();
         var cut = RenderListed();
-        Button(cut, "Đổi trạng thái").Click();
+        await Button(cut, "Đổi trạng thái").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Contains("Đổi trạng thái nhân viên thành công.", SwalMessages().Last()));
         Assert.False((await Get<NhanVien>("NhanVien")).Single().TrangThai);
     }

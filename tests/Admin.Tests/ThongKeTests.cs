@@ -59,13 +59,13 @@ public class ThongKeTests : AdminTest
 
         foreach (var filter in new[] { "NGÀY", "TUẦN", "THÁNG", "NĂM" })
         {
-            Button(cut, filter).Click();
+            await Button(cut, filter).ClickAsync(new());
             Assert.Equal([$"Phở bò | 1 | {30000:N0} ₫ | Món PHO"], BestSellers(cut));
         }
-        Button(cut, "TÙY CHỈNH").Click();
-        cut.FindAll(".custom-date-filter input")[0].Change(lastYear.AddDays(-1).ToString("yyyy-MM-dd"));
-        cut.FindAll(".custom-date-filter input")[1].Change(lastYear.ToString("yyyy-MM-dd"));
-        Button(cut, "Áp dụng").Click();
+        await Button(cut, "TÙY CHỈNH").ClickAsync(new());
+        await cut.FindAll(".custom-date-filter input")[0].ChangeAsync(lastYear.AddDays(-1).ToString("yyyy-MM-dd"));
+        await cut.FindAll(".custom-date-filter input")[1].ChangeAsync(lastYear.ToString("yyyy-MM-dd"));
+        await Button(cut, "Áp dụng").ClickAsync(new());
         Assert.Equal([$"Bún chả | 3 | {120000:N0} ₫ | Món BUN"], BestSellers(cut));
     }
 

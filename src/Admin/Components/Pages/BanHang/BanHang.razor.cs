@@ -835,6 +835,7 @@ namespace Admin.Components.Pages.BanHang
                 });
 
                 RemoveOrder(CurrentOrderIndex);
+                StateHasChanged();
             }
             else
             {
