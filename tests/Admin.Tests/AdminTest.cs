@@ -80,11 +80,12 @@ public abstract class AdminTest : BunitContext, IAsyncLifetime
     protected static void Settle<T>(IRenderedComponent<T> cut) where T : Microsoft.AspNetCore.Components.IComponent
     {
         int seen;
+        var tries = 25;
         do
         {
             seen = cut.RenderCount;
             Thread.Sleep(200);
-        } while (seen != cut.RenderCount);
+        } while (seen != cut.RenderCount && --tries > 0);
     }
 
     protected static IElement Button<T>(IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent =>

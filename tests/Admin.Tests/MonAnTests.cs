@@ -17,10 +17,10 @@ public class MonAnTests : AdminTest
     private IRenderedComponent<DanhSachChiTietMonAn> RenderDish() =>
         Render<DanhSachChiTietMonAn>(p => p.Add(x => x.MonAnId, "BANHMI")).Also(cut => cut.WaitForElement(".details-grid")).Also(Settle);
 
-    // Opens ThemChiTietMonAn and waits for its three renders: at its first read, when its lists are in, when its start is done.
-    private static async Task OpenDetailForm(IRenderedComponent<DanhSachChiTietMonAn> cut)
+    // Opens ThemChiTietMonAn through the button and waits for its three renders: at its first read, when its lists are in, when its start is done.
+    private static async Task OpenDetailForm(IRenderedComponent<DanhSachChiTietMonAn> cut, string button = "Thêm chi tiết")
     {
-        await Button(cut, "Thêm chi tiết").ClickAsync(new());
+        await Button(cut, button).ClickAsync(new());
         var form = cut.FindComponent<ThemChiTietMonAn>();
         form.WaitForState(() => form.RenderCount >= 3);
         Settle(cut);
@@ -69,18 +69,25 @@ public class MonAnTests : AdminTest
     }
 
     [Fact]
-    public async Task StatusSwitchOfADetailIsStored()
+    public async Task StatusSwitchAndEditOfADetailAreStoredWithItsPrice()
     {
         var theLoai = await SeedDish();
-        await Post("ChiTietMonAn", new ChiTietMonAn { MonAnId = "BANHMI", TheLoaiId = theLoai.Id, Soluong = 5, TrangThai = true, Gia = 20000 });
+        await Post("ChiTietMonAn", new ChiTietMonAn { MonAnId = "BANHMI", TheLoaiId = theLoai.Id, Soluong = 5, TrangThai = true, Gia = 20000, GiaGiam = 18000 });
         JSInterop.Setup<bool>("confirm", _ => true).SetResult(true);
         var cut = RenderDish();
-        cut.WaitForElement(".detail-card");
         await Button(cut, "Đổi trạng thái").ClickAsync(new());
-
         cut.WaitForAssertion(() => Assert.Contains("Đổi trạng thái thành công!", cut.Markup));
         var stored = (await Get<ChiTietMonAn>("ChiTietMonAn")).Single();
         Assert.Equal((false, 20000f, 5), (stored.TrangThai, stored.Gia, stored.Soluong));
+
+        cut = RenderDish();
+        await OpenDetailForm(cut, "Sửa");
+        await cut.Find("input[placeholder='Số lượng']").ChangeAsync("9");
+        await Button(cut, "Cập nhật").ClickAsync(new());
+        cut.WaitForAssertion(() => Assert.Contains("Cập nhật chi tiết thành công!", cut.Markup));
+        stored = (await Get<ChiTietMonAn>("ChiTietMonAn")).Single();
+        Assert.Equal(9, stored.Soluong);
+        Assert.Equal((20000f, 18000f, theLoai.Id), (stored.Gia, stored.GiaGiam, stored.TheLoaiId));
     }
 
     [Fact]
