@@ -63,9 +63,9 @@ public class QuanLyGiamGiaTests : AdminTest
     }
 
     [Fact]
-    public async Task EditKeepsTheVoucherCode()
+    public async Task EditKeepsTheVoucherCodeAndUse()
     {
-        await Post("GiamGia", new GiamGia { Id = "SUMMER", Ten = "Hè", PhanTramKhuyenMai = 10, Soluong = 20, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(3) });
+        await Post("GiamGia", new GiamGia { Id = "SUMMER", Ten = "Hè", PhanTramKhuyenMai = 10, Soluong = 20, DaSuDung = 4, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(3) });
         var cut = RenderLoaded<QuanLyGiamGia>();
         await Button(cut, "Sửa").ClickAsync(new());
         await cut.Find("input[placeholder='Tên hiển thị']").ChangeAsync("Hè rực rỡ");
@@ -74,6 +74,6 @@ public class QuanLyGiamGiaTests : AdminTest
 
         cut.WaitForAssertion(() => Assert.Equal(["Hè rực rỡ"], Listed(cut)));
         var stored = (await Get<GiamGia>("GiamGia")).Single();
-        Assert.Equal(("SUMMER", "Hè rực rỡ", 25), (stored.Id, stored.Ten, stored.PhanTramKhuyenMai));
+        Assert.Equal(("SUMMER", "Hè rực rỡ", 25, 4), (stored.Id, stored.Ten, stored.PhanTramKhuyenMai, stored.DaSuDung));
     }
 }

@@ -33,6 +33,7 @@ namespace Admin.Components.Pages.GiamGia
                     Id = Voucher.Id,
                     Ten = Voucher.Ten,
                     Soluong = Voucher.Soluong,
+                    DaSuDung = Voucher.DaSuDung,
                     SoTienKhuyenMai = Voucher.SoTienKhuyenMai,
                     PhanTramKhuyenMai = Voucher.PhanTramKhuyenMai,
                     SoTienToiThieu = Voucher.SoTienToiThieu,
