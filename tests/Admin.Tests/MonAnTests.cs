@@ -14,8 +14,13 @@ public class MonAnTests : AdminTest
         return await Post("TheLoai", new TheLoai { Ten = "Bánh" });
     }
 
-    private IRenderedComponent<DanhSachChiTietMonAn> RenderDish() =>
-        Render<DanhSachChiTietMonAn>(p => p.Add(x => x.MonAnId, "BANHMI")).Also(cut => cut.WaitForElement(".details-grid")).Also(Settle);
+    private IRenderedComponent<DanhSachChiTietMonAn> RenderDish()
+    {
+        var cut = Render<DanhSachChiTietMonAn>(p => p.Add(x => x.MonAnId, "BANHMI"));
+        cut.WaitForElement(".details-grid");
+        Settle(cut);
+        return cut;
+    }
 
     // Opens ThemChiTietMonAn through the button and waits for its three renders: at its first read, when its lists are in, when its start is done.
     private static async Task OpenDetailForm(IRenderedComponent<DanhSachChiTietMonAn> cut, string button = "Thêm chi tiết")
@@ -105,14 +110,5 @@ public class MonAnTests : AdminTest
         await cut.Find(".modal-box .btn-primary").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".form-section select")[0].QuerySelectorAll("option"), o => o.TextContent == "Bánh ngọt"));
         Assert.Contains(await Get<TheLoai>("TheLoai"), t => t.Ten == "Bánh ngọt");
-    }
-}
-
-internal static class Fluent
-{
-    public static T Also<T>(this T value, Action<T> action)
-    {
-        action(value);
-        return value;
     }
 }
