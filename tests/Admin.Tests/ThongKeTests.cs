@@ -73,6 +73,7 @@ public class ThongKeTests : AdminTest
     public async Task CompletedCancelledAndReturnedFollowTheOrderAndLineStatuses()
     {
         await Dish("PHO", "Phở bò", 30000);
+        await Post("ChiTietMonAn", new ChiTietMonAn { MonAnId = "PHO", Soluong = 5, Gia = 30000 });
         await Sale(DateTime.Now, "Hoàn Thành", 60000, ("PHO", 2, 60000, true));
         await Sale(DateTime.Now, "Hoàn Thành", 30000, ("PHO", 1, 30000, false));
         await Sale(DateTime.Now, "Đã Hủy", 30000, ("PHO", 1, 30000, true));
@@ -81,6 +82,7 @@ public class ThongKeTests : AdminTest
 
         cut.WaitForAssertion(() => Assert.Contains("Đơn thành công 2", Text(cut, ".stat-card.year")));
         Assert.Contains("Sản phẩm 2 | Đơn thành công 2 | Đơn huỷ 1 | Đơn trả 1", Text(cut, ".stat-card.today"));
+        Assert.Contains((90000m).ToString("N0") + " ₫", Text(cut, ".stat-card.today"));
         Assert.Contains("Sản phẩm 2 | Đơn thành công 2 | Đơn huỷ 1 | Đơn trả 1", Text(cut, ".stat-card.year"));
         Assert.Equal([$"Phở bò | 2 | {60000:N0} ₫ | Món PHO"], BestSellers(cut));
     }

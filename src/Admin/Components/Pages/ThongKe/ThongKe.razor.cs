@@ -488,7 +488,7 @@ namespace Admin.Components.Pages.ThongKe
                              hd.NgayTao.Date <= endDate &&
                              hd.TrangThai != null && hd.TrangThai.Any(t => t.Equals("đã giao", StringComparison.OrdinalIgnoreCase) ||
                                                                              t.Equals("đã thanh toán", StringComparison.OrdinalIgnoreCase) ||
-                                                                             t.Equals("hoàn thành", StringComparison.OrdinalIgnoreCase) || (hd.TrangThai.LastOrDefault()?.Equals("trả hàng", StringComparison.OrdinalIgnoreCase) == false)))
+                                                                             t.Equals("hoàn thành", StringComparison.OrdinalIgnoreCase)) && (hd.TrangThai.LastOrDefault()?.Equals("trả hàng", StringComparison.OrdinalIgnoreCase) == false))
                 .Sum(hd => (decimal?)hd.TongTienSauKhiGiam) ?? 0;
 
             totalProducts = (from hoaDon in (hoaDons ?? new List<HoaDon>())
@@ -559,7 +559,7 @@ namespace Admin.Components.Pages.ThongKe
 
             sanPhamBanChays = (from hoaDon in hoaDons ?? new List<HoaDon>()
                                join hoaDonChiTiet in hoaDonChiTiets on hoaDon.Id equals hoaDonChiTiet.HoaDonId
-                               join chitietmonAn in chitietmonAns on hoaDonChiTiet.MonAnId equals chitietmonAn.MonAnId
+                               join chitietmonAn in chitietmonAns.DistinctBy(x => x.MonAnId) on hoaDonChiTiet.MonAnId equals chitietmonAn.MonAnId
                                select new { hoaDon, hoaDonChiTiet, chitietmonAn })
                       .Where(e => e.hoaDon.NgayTao.Date >= startDateFilter
                                && e.hoaDon.NgayTao.Date <= endDateFilter
