@@ -26,10 +26,14 @@ public class QuanLyGiamGiaTests : AdminTest
         var cut = RenderLoaded<QuanLyGiamGia>();
         await Button(cut, "Tạo voucher").ClickAsync(new());
         await cut.Find("select").ChangeAsync("fixed");
-        await cut.Find("input[placeholder='Tên hiển thị']").ChangeAsync("Giảm 30K");
         await cut.Find("input[placeholder='50000']").ChangeAsync("30000");
         await cut.Find("input[placeholder='1000']").ChangeAsync("50");
         await cut.FindAll("input[type=date]")[1].ChangeAsync(DateTime.Today.AddDays(10).ToString("yyyy-MM-dd"));
+        await cut.Find("form").SubmitAsync(new());
+        Assert.Contains("Vui lòng nhập tên voucher", cut.Markup);
+        Assert.Empty(await Get<GiamGia>("GiamGia"));
+
+        await cut.Find("input[placeholder='Tên hiển thị']").ChangeAsync("Giảm 30K");
         await cut.Find("form").SubmitAsync(new());
 
         var stored = (await WaitFor<GiamGia>("GiamGia", 1)).Single();

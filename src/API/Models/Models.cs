@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations;
+
 namespace API.Models
 {
     public class MonAn
@@ -100,9 +102,11 @@ namespace API.Models
     public class GiamGia
     {
         public string? Id { get; set; }
+        [Required(ErrorMessage = "Vui lòng nhập tên voucher")]
         public string? Ten { get; set; }
         public string? MoTa { get; set; }
         public int? PhanTramKhuyenMai { get; set; }
+        [Required(ErrorMessage = "Vui lòng nhập số lượng")]
         public int? Soluong { get; set; }
         public int? DaSuDung { get; set; }
         public float? SoTienKhuyenMai { get; set; }
