@@ -1,5 +1,6 @@
 using API.Models;
 using Bunit;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using QuanLyNhanVienPage = Admin.Components.Pages.QuanLyNhanVien.QuanLyNhanVien;
 
@@ -95,6 +96,18 @@ public class QuanLyNhanVienTests : AdminTest
         var stored = (await Get<NhanVien>("NhanVien")).Single();
         Assert.Equal((nhanVien.Id, chucVu.Id, nhanVien.NgayVaoLam), (stored.Id, stored.ChucVuId, stored.NgayVaoLam));
         cut.WaitForAssertion(() => Assert.Contains(Rows(cut), r => r.Contains("Phạm Cường Quốc") && r.Contains("Bếp trưởng") && r.Contains("01/03/2024")));
+    }
+
+    [Fact]
+    public async Task NewPositionIsStoredAndThePageReloadsToOfferIt()
+    {
+        await SeedEmployee();
+        var cut = RenderListed();
+        await cut.Find("input[placeholder='Tên chức vụ mới']").ChangeAsync("Phục vụ");
+        await Button(cut, "Thêm chức vụ").ClickAsync(new());
+
+        Assert.Contains(await Get<ChucVu>("ChucVu"), c => c.Ten == "Phục vụ");
+        Assert.True(Services.GetRequiredService<Bunit.TestDoubles.BunitNavigationManager>().History.Single().Options.ForceLoad);
     }
 
     [Fact]
