@@ -96,6 +96,26 @@ public class MonAnTests : AdminTest
     }
 
     [Fact]
+    public async Task DetailAddedWithAnExistingDetailsAttributesUpdatesItKeepingItsPriceAndAddsTheImage()
+    {
+        var theLoai = await SeedDish();
+        var bd1 = await Post("ChiTietMonAn", new ChiTietMonAn { MonAnId = "BANHMI", TheLoaiId = theLoai.Id, Soluong = 5, TrangThai = true, Gia = 20000, GiaGiam = 18000 });
+        await Post("Anh", new Anh { Ten = "cu.png", DuongDan = "/uploads/cu.png", ChiTietMonAnId = bd1.Id });
+        var cut = RenderDish();
+        await OpenDetailForm(cut);
+        await cut.FindAll(".form-section select")[0].ChangeAsync(new() { Value = theLoai.Id.ToString() });
+        await cut.Find("input[placeholder='Số lượng']").ChangeAsync(new() { Value = "3" });
+        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary([137, 80, 78, 71], "moi.png"));
+        cut.WaitForElement(".image-gallery img");
+        await cut.Find(".form-section .btn-success").ClickAsync(new());
+
+        var anhs = await WaitFor<Anh>("Anh", 2);
+        Assert.All(anhs, a => Assert.Equal(bd1.Id, a.ChiTietMonAnId));
+        var stored = (await Get<ChiTietMonAn>("ChiTietMonAn")).Single();
+        Assert.Equal((bd1.Id, 3, 20000f, 18000f), (stored.Id, stored.Soluong, stored.Gia, stored.GiaGiam));
+    }
+
+    [Fact]
     public async Task NewCategoryThroughThePlusModalNeedsAName()
     {
         await SeedDish();

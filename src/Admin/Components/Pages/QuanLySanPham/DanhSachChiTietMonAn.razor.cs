@@ -267,9 +267,16 @@ namespace Admin.Components.Pages.QuanLySanPham
                         // Đang ở chế độ tạo mới nhưng có chi tiết trùng thuộc tính
                         // Cập nhật chi tiết hiện có thay vì tạo mới
                         chiTiet.Id = existing.Id; // Giữ lại ID để cập nhật
+                        chiTiet.Gia = existing.Gia;
+                        chiTiet.GiaGiam = existing.GiaGiam;
                         
                         // Gọi PUT để cập nhật
                         var success = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
+                        foreach (var anh in chiTiet.DanhSachAnh ?? new())
+                        {
+                            anh.ChiTietMonAnId = chiTiet.Id;
+                            await apiService.PostAsync<Anh, Anh>("Anh", _mapper.Map<Anh>(anh));
+                        }
                         LoadData();
                         ShowMessage("Cập nhật chi tiết thành công!", true);
                         CloseDetailModal();
