@@ -49,6 +49,50 @@ public class BanHangTests : AdminTest
     }
 
     [Fact]
+    public async Task EachOrderTabHasItsOwnVoucherAndTheNextStartsUnpaidAfterASale()
+    {
+        await SeedProduct();
+        await Post("GiamGia", new GiamGia { Ten = "GIAM10", PhanTramKhuyenMai = 10, TrangThai = true });
+        var cut = await OrderWithProduct(2);
+        await cut.Find(".create-order-btn").ClickAsync(new());
+        await cut.Find("input.qty").ChangeAsync("1");
+        await cut.Find("button.add").ClickAsync(new());
+        string Total() => cut.Find(".order-row.total span:last-child").TextContent;
+
+        await cut.FindAll(".order-tab")[0].ClickAsync(new());
+        await cut.Find("#voucher").ChangeAsync("GIAM10");
+        Assert.Equal(Money(81000), Total());
+        await cut.FindAll(".order-tab")[1].ClickAsync(new());
+        Assert.Equal(Money(45000), Total());
+        await cut.FindAll(".order-tab")[0].ClickAsync(new());
+        Assert.Equal(Money(81000), Total());
+        await cut.Find(".pay-input").ChangeAsync("100000");
+        await cut.Find(".confirm-btn").ClickAsync(new());
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".order-tab")));
+
+        Assert.Equal((Money(45000), "0 %", "0"), (Total(), cut.Find(".discount-input").GetAttribute("value"), cut.Find(".pay-input").GetAttribute("value")));
+        await cut.Find(".confirm-btn").ClickAsync(new());
+        cut.WaitForAssertion(() => Assert.Contains("Khách còn thiếu " + Money(45000), SwalMessages().Last()));
+    }
+
+    [Fact]
+    public async Task PickedSavedAddressShowsInTheAreaInputs()
+    {
+        await SeedProduct();
+        await Post("DiaChi", new DiaChi { TinhThanhPho = "Thành phố Hà Nội", QuanHuyen = "Quận Ba Đình", XaPhuongThiTran = "Phường Phúc Xá", DiaChiCuThe = "12 Phố Quán Thánh" });
+        await Post("KhachHang", new KhachHang { Ho = "Trần", Ten = "Lan", Sdt = "0912345678", TrangThai = true });
+        var cut = await OrderWithProduct(1);
+        await cut.Find("#GiaoHang").ChangeAsync(true);
+        await cut.Find(".choose-customer-btn").ClickAsync(new());
+        await cut.WaitForElement(".list-group-item").ClickAsync(new());
+        await cut.WaitForElement(".address-change-btn").ClickAsync(new());
+        await cut.WaitForElement(".list-group-item").ClickAsync(new());
+
+        Assert.Equal(["Thành phố Hà Nội", "Quận Ba Đình", "Phường Phúc Xá"],
+            new[] { "#TinhThanh", "#QuanHuyen", "#XaPhuongThiTran" }.Select(id => cut.Find(id).GetAttribute("value")));
+    }
+
+    [Fact]
     public async Task ConfirmChecksEachMissingPartBeforeStoring()
     {
         await SeedProduct();

@@ -336,6 +336,7 @@ namespace Admin.Components.Pages.BanHang
                     builder.AddMarkupContent(161, "<label for=\"TinhThanh\">Tỉnh/Thành phố</label>\r\n                                ");
                     builder.OpenElement(162, "input");
                     builder.AddAttribute(163, "id", "TinhThanh");
+                    builder.AddAttribute(163, "value", BindConverter.FormatValue(CurrentOrder.ThongTinHoaDon.TinhThanhPho));
                     builder.AddAttribute(164, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnTinhChanged));
                     builder.AddAttribute(165, "style", "cursor:pointer");
                     builder.AddAttribute(166, "list", "Tinh");
@@ -359,6 +360,7 @@ namespace Admin.Components.Pages.BanHang
                     builder.AddMarkupContent(176, "<label for=\"QuanHuyen\">Quận/Huyện</label>\r\n                                ");
                     builder.OpenElement(177, "input");
                     builder.AddAttribute(178, "id", "QuanHuyen");
+                    builder.AddAttribute(178, "value", BindConverter.FormatValue(CurrentOrder.ThongTinHoaDon.QuanHuyen));
                     builder.AddAttribute(179, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnHuyenChanged));
                     builder.AddAttribute(180, "disabled", !HuyenXa.Any());
                     builder.AddAttribute(181, "style", "cursor:pointer");
@@ -384,6 +386,7 @@ namespace Admin.Components.Pages.BanHang
                     builder.AddMarkupContent(193, "<label for=\"XaPhuongThiTran\">Xã/Phường/Thị trấn</label>\r\n                                ");
                     builder.OpenElement(194, "input");
                     builder.AddAttribute(195, "id", "XaPhuongThiTran");
+                    builder.AddAttribute(195, "value", BindConverter.FormatValue(CurrentOrder.ThongTinHoaDon.XaPhuongThiTran));
                     builder.AddAttribute(196, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnXaPhuongChanged));
                     builder.AddAttribute(197, "disabled", !XaPhuong.Any());
                     builder.AddAttribute(198, "style", "cursor:pointer");
@@ -572,6 +575,7 @@ namespace Admin.Components.Pages.BanHang
             }
             Orders.Add(new Order());
             CurrentOrderIndex = Orders.Count - 1;
+            LoadOrderVoucher();
             StateHasChanged(); // Giao diện được cập nhật
         }
 
@@ -592,6 +596,7 @@ namespace Admin.Components.Pages.BanHang
                 CurrentOrderIndex--;
             if (CurrentOrderIndex >= Orders.Count)
                 CurrentOrderIndex = Orders.Count - 1;
+            LoadOrderVoucher();
         }
 
         private async Task RemoveOrderSafe(int index)
@@ -622,6 +627,15 @@ namespace Admin.Components.Pages.BanHang
         private void SwitchOrder(int index)
         {
             CurrentOrderIndex = index;
+            LoadOrderVoucher();
+        }
+
+        // Giảm giá theo phiếu của đơn hàng đang chọn
+        private void LoadOrderVoucher()
+        {
+            var voucher = vouchers.FirstOrDefault(v => v.Id == CurrentOrder?.ThongTinHoaDon.GiamGiaId);
+            DiscountPercent = voucher?.PhanTramKhuyenMai ?? 0;
+            DiscountMoney = voucher?.SoTienKhuyenMai ?? 0;
         }
 
         private async void IncreaseQuantity(ChiTietMonAnDTO product)
@@ -835,6 +849,7 @@ namespace Admin.Components.Pages.BanHang
                 });
 
                 RemoveOrder(CurrentOrderIndex);
+                _CustomerPay = 0;
                 StateHasChanged();
             }
             else
