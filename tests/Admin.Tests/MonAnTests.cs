@@ -31,17 +31,23 @@ public class MonAnTests : AdminTest
         Settle(cut);
     }
 
+    // Adds a detail of the category with the quantity and one picked image through the form.
+    private static async Task AddDetailWithImage(IRenderedComponent<DanhSachChiTietMonAn> cut, Guid theLoaiId, string soLuong, string fileName)
+    {
+        await OpenDetailForm(cut);
+        await cut.FindAll(".form-section select")[0].ChangeAsync(new() { Value = theLoaiId.ToString() });
+        await cut.Find("input[placeholder='Số lượng']").ChangeAsync(new() { Value = soLuong });
+        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary([137, 80, 78, 71], fileName));
+        cut.WaitForElement(".image-gallery img");
+        await cut.Find(".form-section .btn-success").ClickAsync(new());
+    }
+
     [Fact]
     public async Task DetailAddedWithAnImageIsStoredAndShownWithIt()
     {
         var theLoai = await SeedDish();
         var cut = RenderDish();
-        await OpenDetailForm(cut);
-        await cut.FindAll(".form-section select")[0].ChangeAsync(new() { Value = theLoai.Id.ToString() });
-        await cut.Find("input[placeholder='Số lượng']").ChangeAsync(new() { Value = "12" });
-        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary([137, 80, 78, 71], "banhmi.png"));
-        cut.WaitForElement(".image-gallery img");
-        await cut.Find(".form-section .btn-success").ClickAsync(new());
+        await AddDetailWithImage(cut, theLoai.Id, "12", "banhmi.png");
 
         var chiTiet = (await WaitFor<ChiTietMonAn>("ChiTietMonAn", 1)).Single();
         var anh = (await WaitFor<Anh>("Anh", 1)).Single();
@@ -102,12 +108,7 @@ public class MonAnTests : AdminTest
         var bd1 = await Post("ChiTietMonAn", new ChiTietMonAn { MonAnId = "BANHMI", TheLoaiId = theLoai.Id, Soluong = 5, TrangThai = true, Gia = 20000, GiaGiam = 18000 });
         await Post("Anh", new Anh { Ten = "cu.png", DuongDan = "/uploads/cu.png", ChiTietMonAnId = bd1.Id });
         var cut = RenderDish();
-        await OpenDetailForm(cut);
-        await cut.FindAll(".form-section select")[0].ChangeAsync(new() { Value = theLoai.Id.ToString() });
-        await cut.Find("input[placeholder='Số lượng']").ChangeAsync(new() { Value = "3" });
-        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary([137, 80, 78, 71], "moi.png"));
-        cut.WaitForElement(".image-gallery img");
-        await cut.Find(".form-section .btn-success").ClickAsync(new());
+        await AddDetailWithImage(cut, theLoai.Id, "3", "moi.png");
 
         var anhs = await WaitFor<Anh>("Anh", 2);
         Assert.All(anhs, a => Assert.Equal(bd1.Id, a.ChiTietMonAnId));
