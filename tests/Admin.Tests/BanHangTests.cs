@@ -58,19 +58,20 @@ public class BanHangTests : AdminTest
         await cut.Find("input.qty").ChangeAsync("1");
         await cut.Find("button.add").ClickAsync(new());
         string Total() => cut.Find(".order-row.total span:last-child").TextContent;
+        string? Voucher() => cut.Find("#voucher").GetAttribute("value");
 
         await cut.FindAll(".order-tab")[0].ClickAsync(new());
         await cut.Find("#voucher").ChangeAsync("GIAM10");
         Assert.Equal(Money(81000), Total());
         await cut.FindAll(".order-tab")[1].ClickAsync(new());
-        Assert.Equal(Money(45000), Total());
+        Assert.Equal((Money(45000), null), (Total(), Voucher()));
         await cut.FindAll(".order-tab")[0].ClickAsync(new());
-        Assert.Equal(Money(81000), Total());
+        Assert.Equal((Money(81000), "GIAM10"), (Total(), Voucher()));
         await cut.Find(".pay-input").ChangeAsync("100000");
         await cut.Find(".confirm-btn").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".order-tab")));
 
-        Assert.Equal((Money(45000), "0 %", "0"), (Total(), cut.Find(".discount-input").GetAttribute("value"), cut.Find(".pay-input").GetAttribute("value")));
+        Assert.Equal((Money(45000), "0 %", "0", null), (Total(), cut.Find(".discount-input").GetAttribute("value"), cut.Find(".pay-input").GetAttribute("value"), Voucher()));
         await cut.Find(".confirm-btn").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Contains("Khách còn thiếu " + Money(45000), SwalMessages().Last()));
     }

@@ -465,6 +465,7 @@ namespace Admin.Components.Pages.BanHang
                 builder.AddAttribute(245, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnVoucherChange));
                 builder.AddAttribute(246, "list", "PhieuGiamGia");
                 builder.AddAttribute(247, "id", "voucher");
+                builder.AddAttribute(247, "value", BindConverter.FormatValue(vouchers.FirstOrDefault(v => v.Id == CurrentOrder.ThongTinHoaDon.GiamGiaId)?.Ten));
                 builder.AddAttribute(248, "type", "text");
                 builder.AddAttribute(249, "class", "voucher-input");
                 builder.AddAttribute(250, "placeholder", "Phiếu giảm giá");
