@@ -48,6 +48,8 @@ namespace Admin.Components.Pages.BanHang
             ? Orders[CurrentOrderIndex]
             : null;
 
+        private GiamGiaDTO? CurrentVoucher => vouchers.FirstOrDefault(v => v.Id == CurrentOrder?.ThongTinHoaDon.GiamGiaId);
+
         private float DiscountPercent { get; set; } = 0;
         private float DiscountMoney { get; set; } = 0;
 
@@ -465,7 +467,7 @@ namespace Admin.Components.Pages.BanHang
                 builder.AddAttribute(245, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnVoucherChange));
                 builder.AddAttribute(246, "list", "PhieuGiamGia");
                 builder.AddAttribute(247, "id", "voucher");
-                builder.AddAttribute(247, "value", BindConverter.FormatValue(vouchers.FirstOrDefault(v => v.Id == CurrentOrder.ThongTinHoaDon.GiamGiaId)?.Ten));
+                builder.AddAttribute(247, "value", BindConverter.FormatValue(CurrentVoucher?.Ten));
                 builder.AddAttribute(248, "type", "text");
                 builder.AddAttribute(249, "class", "voucher-input");
                 builder.AddAttribute(250, "placeholder", "Phiếu giảm giá");
@@ -634,9 +636,8 @@ namespace Admin.Components.Pages.BanHang
         // Giảm giá theo phiếu của đơn hàng đang chọn
         private void LoadOrderVoucher()
         {
-            var voucher = vouchers.FirstOrDefault(v => v.Id == CurrentOrder?.ThongTinHoaDon.GiamGiaId);
-            DiscountPercent = voucher?.PhanTramKhuyenMai ?? 0;
-            DiscountMoney = voucher?.SoTienKhuyenMai ?? 0;
+            DiscountPercent = CurrentVoucher?.PhanTramKhuyenMai ?? 0;
+            DiscountMoney = CurrentVoucher?.SoTienKhuyenMai ?? 0;
         }
 
         private async void IncreaseQuantity(ChiTietMonAnDTO product)
