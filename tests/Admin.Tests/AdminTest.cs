@@ -12,10 +12,17 @@ public abstract class AdminTest : BunitContext, IAsyncLifetime
 {
     private WebApplication backend = null!;
     protected HttpClient Api = null!;
+    // Requests, as "PUT /api/KhachHang", that the backend answers with 500.
+    protected readonly HashSet<string> Refused = new();
 
     public async Task InitializeAsync()
     {
         backend = StandInApi.Build(["--urls", "http://127.0.0.1:0"]);
+        backend.Use(async (context, next) =>
+        {
+            if (Refused.Contains($"{context.Request.Method} {context.Request.Path}")) context.Response.StatusCode = 500;
+            else await next();
+        });
         await backend.StartAsync();
         var url = backend.Urls.First() + "/api/";
         Api = new HttpClient { BaseAddress = new Uri(url) };

@@ -26,7 +26,7 @@ public class BanHangTests : AdminTest
     }
 
     [Fact]
-    public async Task SaleIsStoredWithCustomerInvoiceVoucherAndLines()
+    public async Task WalkInSaleIsStoredWithInvoiceVoucherAndLinesAndNoBlankCustomer()
     {
         await SeedProduct();
         var voucher = await Post("GiamGia", new GiamGia { Ten = "GIAM10", PhanTramKhuyenMai = 10, TrangThai = true, NgayKetThuc = DateTime.Today.AddDays(5) });
@@ -36,9 +36,9 @@ public class BanHangTests : AdminTest
         await cut.Find(".confirm-btn").ClickAsync(new());
 
         var hoaDon = (await WaitFor<HoaDon>("HoaDon", 1)).Single();
-        var khachHang = (await Get<KhachHang>("KhachHang")).Single();
         var line = (await WaitFor<HoaDonChiTiet>("HoaDonChiTiet", 1)).Single();
-        Assert.Equal(khachHang.Id, hoaDon.KhachHangId);
+        Assert.Empty(await Get<KhachHang>("KhachHang"));
+        Assert.Null(hoaDon.KhachHangId);
         Assert.Equal(voucher.Id, hoaDon.GiamGiaId);
         Assert.Equal(90000, hoaDon.TongTien);
         Assert.Equal(81000, hoaDon.TongTienSauKhiGiam);
@@ -68,6 +68,9 @@ public class BanHangTests : AdminTest
         await cut.FindAll(".order-tab")[0].ClickAsync(new());
         Assert.Equal((Money(81000), "GIAM10"), (Total(), Voucher()));
         await cut.Find(".pay-input").ChangeAsync("100000");
+        await cut.FindAll(".order-tab")[1].ClickAsync(new());
+        Assert.Equal("0", cut.Find(".pay-input").GetAttribute("value"));
+        await cut.FindAll(".order-tab")[0].ClickAsync(new());
         await cut.Find(".confirm-btn").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".order-tab")));
 
@@ -126,7 +129,27 @@ public class BanHangTests : AdminTest
 
         await cut.Find(".pay-input").ChangeAsync("65000");
         await cut.Find(".confirm-btn").ClickAsync(new());
-        Assert.Equal(65000, (await WaitFor<HoaDon>("HoaDon", 1)).Single().TongTienSauKhiGiam);
+        var hoaDon = (await WaitFor<HoaDon>("HoaDon", 1)).Single();
+        Assert.Equal((65000f, (await Get<KhachHang>("KhachHang")).Single(k => k.Ten == "Lan").Id), (hoaDon.TongTienSauKhiGiam, hoaDon.KhachHangId));
+    }
+
+    [Fact]
+    public async Task AnInvoiceWhoseLineIsRefusedIsCancelledAndTheOrderStaysToConfirmAgain()
+    {
+        await SeedProduct();
+        var cut = await OrderWithProduct(1);
+        await cut.Find(".pay-input").ChangeAsync("45000");
+        Refused.Add("POST /api/HoaDonChiTiet");
+        await cut.Find(".confirm-btn").ClickAsync(new());
+        Assert.Contains("Thêm chi tiết hóa đơn thất bại.", SwalMessages().Last());
+        Assert.Equal(["Tạo Đơn Hàng", "Đã Hủy"], (await Get<HoaDon>("HoaDon")).Single().TrangThai);
+
+        Refused.Clear();
+        await cut.Find(".confirm-btn").ClickAsync(new());
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".order-tab")));
+        var hoaDons = await Get<HoaDon>("HoaDon");
+        Assert.Equal(2, hoaDons.Count);
+        Assert.Single(hoaDons, h => h.TrangThai.Contains("Hoàn Thành"));
     }
 
     [Fact]

@@ -43,7 +43,7 @@ public class MonAnTests : AdminTest
     }
 
     [Fact]
-    public async Task DetailAddedWithAnImageIsStoredAndShownWithIt()
+    public async Task DetailAddedWithAnImageIsStoredAndShownWithItAndAPageFileIsNotTaken()
     {
         var theLoai = await SeedDish();
         var cut = RenderDish();
@@ -58,15 +58,27 @@ public class MonAnTests : AdminTest
         var reopened = RenderDish();
         reopened.WaitForAssertion(() => Assert.Equal(anh.DuongDan, reopened.Find(".detail-images img").GetAttribute("src")));
         Assert.Contains("Thể loại: Bánh", reopened.Find(".detail-card").TextContent.Replace("\n", " ").Replace("  ", ""));
+
+        await OpenDetailForm(reopened);
+        reopened.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("<script>alert(1)</script>", "trang.html"));
+        Settle(reopened);
+        Assert.Empty(reopened.FindAll(".image-preview img"));
+        Assert.Empty(Directory.GetFiles("wwwroot/uploads", "*.html"));
     }
 
     [Fact]
-    public async Task DishEditIsStoredOnSaveAndRestoredOnCancel()
+    public async Task DishEditIsStoredOnSaveKeptOpenWhenRefusedAndRestoredOnCancel()
     {
         await SeedDish();
         var cut = RenderDish();
         await Button(cut, "Chỉnh sửa").ClickAsync(new());
         await cut.Find(".product-title-input").ChangeAsync(new() { Value = "Bánh mì pate" });
+        Refused.Add("PUT /api/MonAn");
+        await Button(cut, "Lưu").ClickAsync(new());
+        Assert.Contains("Lỗi khi cập nhật món ăn!", cut.Markup);
+        Assert.Equal("Bánh mì pate", cut.Find(".product-title-input").GetAttribute("value"));
+
+        Refused.Clear();
         await Button(cut, "Lưu").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Equal("Bánh mì pate", cut.Find(".product-title").TextContent));
         Assert.Equal("Bánh mì pate", (await Get<MonAn>("MonAn")).Single().Ten);

@@ -73,7 +73,7 @@ public class QuanLyKhachHangTests : AdminTest
     }
 
     [Fact]
-    public async Task StatusChangeIsStoredWhenConfirmedAndNotWhenCancelled()
+    public async Task StatusChangeIsStoredWhenConfirmedAndNotWhenCancelledOrRefused()
     {
         await Seed();
         var cut = RenderLoaded<QuanLyKhachHang>();
@@ -85,6 +85,13 @@ public class QuanLyKhachHangTests : AdminTest
         Assert.True((await Get<KhachHangModel>("KhachHang")).Single(k => k.Ten == "An").TrangThai);
 
         SwalAnswers(true);
+        Refused.Add("PUT /api/KhachHang");
+        await Button(cut, "Đổi trạng thái").ClickAsync(new());
+        cut.WaitForAssertion(() => Assert.Contains("Có lỗi khi đổi trạng thái khách hàng.", SwalMessages().Last()));
+        Assert.Contains("Hoạt động", cut.Find("tbody tr .badge").TextContent);
+        Assert.DoesNotContain("Không", cut.Find("tbody tr .badge").TextContent);
+
+        Refused.Clear();
         await Button(cut, "Đổi trạng thái").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Contains("Đổi trạng thái khách hàng thành công.", SwalMessages().Last()));
         Assert.False((await Get<KhachHangModel>("KhachHang")).Single(k => k.Ten == "An").TrangThai);

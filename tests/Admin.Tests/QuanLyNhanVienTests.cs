@@ -1,6 +1,8 @@
+using API.HeThong;
 using API.Models;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 using Xunit;
 using QuanLyNhanVienPage = Admin.Components.Pages.QuanLyNhanVien.QuanLyNhanVien;
 
@@ -46,8 +48,13 @@ public class QuanLyNhanVienTests : AdminTest
         var chucVu = await Post("ChucVu", new ChucVu { Ten = "Thu ngân" });
         var cut = RenderListed();
         await OpenAddForm(cut, chucVu.Id, "Đỗ", "Mai", "0977111222", "mai@shop.vn", "1999-09-09");
+        Refused.Add("POST /api/NguoiDung");
         await cut.Find("form").SubmitAsync(new());
+        Assert.Contains("Có lỗi khi lưu nhân viên.", SwalMessages().Last());
+        Assert.Single(await Get<NhanVien>("NhanVien"));
 
+        Refused.Clear();
+        await cut.Find("form").SubmitAsync(new());
         var nguoiDung = (await WaitFor<NguoiDung>("NguoiDung", 2)).Single(x => x.Ten == "Mai");
         var nhanVien = (await WaitFor<NhanVien>("NhanVien", 2)).Single(x => x.NguoiDungId == nguoiDung.Id);
         Assert.Equal(("Đỗ", "Mai", "0977111222", "mai@shop.vn"), (nguoiDung.Ho, nguoiDung.Ten, nguoiDung.Sdt, nguoiDung.Gmail));
@@ -111,10 +118,16 @@ public class QuanLyNhanVienTests : AdminTest
     }
 
     [Fact]
-    public async Task StatusChangeIsStored()
+    public async Task StatusChangeIsStoredAndAFailedOneIsReportedAndNotShown()
     {
         await SeedEmployee();
         var cut = RenderListed();
+        JSInterop.Setup<SwalResult>("Swal.fire", _ => true).SetException(new JSException("Mất kết nối"));
+        await Button(cut, "Đổi trạng thái").ClickAsync(new());
+        Assert.Contains("Nhân viên không tồn tại", SwalMessages().Last());
+        Assert.Contains("Hoạt động", cut.Find("tbody tr .badge").TextContent);
+
+        SwalAnswers(true);
         await Button(cut, "Đổi trạng thái").ClickAsync(new());
         cut.WaitForAssertion(() => Assert.Contains("Đổi trạng thái nhân viên thành công.", SwalMessages().Last()));
         Assert.False((await Get<NhanVien>("NhanVien")).Single().TrangThai);

@@ -120,7 +120,7 @@ namespace API.Models
     public class HoaDon
     {
         public Guid Id { get; set; }
-        public Guid KhachHangId { get; set; }
+        public Guid? KhachHangId { get; set; }
         public string? GiamGiaId { get; set; }
         public List<string> TrangThai { get; set; } = new();
         public float TongTien { get; set; }

@@ -115,13 +115,15 @@ namespace Admin.Service
     {
     }
 
-    // Keeps uploaded images under wwwroot/uploads, served back from /uploads.
+    // Keeps uploaded images (only image file types) under wwwroot/uploads, served back from /uploads.
     public class UploadService : IUploadService
     {
         private const string Folder = "wwwroot/uploads";
+        private static readonly string[] ImageExtensions = [".jpg", ".jpeg", ".png", ".gif", ".webp", ".bmp"];
 
         public async Task<UploadResult?> UploadImageAsync(IBrowserFile file)
         {
+            if (!ImageExtensions.Contains(Path.GetExtension(file.Name).ToLowerInvariant())) return null;
             Directory.CreateDirectory(Folder);
             var fileName = Guid.NewGuid() + Path.GetExtension(file.Name);
             await using var target = File.Create(Path.Combine(Folder, fileName));

@@ -39,7 +39,7 @@ namespace API.Models.DTO
 
     public class HoaDonDTO
     {
-        public Guid KhachHangId { get; set; }
+        public Guid? KhachHangId { get; set; }
         public string? GiamGiaId { get; set; }
         public List<string> TrangThai { get; set; } = new();
         public float TongTien { get; set; }

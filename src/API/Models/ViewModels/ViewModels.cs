@@ -8,6 +8,7 @@ namespace API.Models.ViewModels.BanHang
         public KhachHangDTO? Customer { get; set; }
         public ThongTinHoaDon ThongTinHoaDon { get; set; } = new();
         public DiaChiDTO? Address { get; set; }
+        public float CustomerPay { get; set; }
     }
 
     public class ThongTinHoaDon

@@ -37,6 +37,7 @@ namespace Admin.Components.Pages.BanHang
         private int CurrentOrderIndex = 0;
 
         private bool IsRemovingOrder;
+        private bool IsConfirmingOrder;
         private bool IsProductModalVisible;
         private bool IsCustomerModalVisible;
         private bool IsAddressModalVisible;
@@ -53,14 +54,13 @@ namespace Admin.Components.Pages.BanHang
         private float DiscountPercent { get; set; } = 0;
         private float DiscountMoney { get; set; } = 0;
 
-        private float _CustomerPay = 0f;
         private float CustomerPay
         {
-            get => _CustomerPay;
+            get => CurrentOrder?.CustomerPay ?? 0;
             set
             {
                 string test = FormatMoney(DeficitAmount);
-                _CustomerPay = value;
+                CurrentOrder.CustomerPay = value;
             }
         }
 
@@ -690,8 +690,10 @@ namespace Admin.Components.Pages.BanHang
             CurrentOrder.ThongTinHoaDon.Sdt = "";
         }
 
-        private async void ConfirmOrder()
+        private async Task ConfirmOrder()
         {
+            if (IsConfirmingOrder)
+                return;
             if (CurrentOrder.Products.Count == 0)
             {
                 await JS.InvokeVoidAsync("Swal.fire", new
@@ -773,7 +775,8 @@ namespace Admin.Components.Pages.BanHang
                 return;
             }
 
-            if (CurrentOrder.Customer == null)
+            IsConfirmingOrder = true;
+            if (CurrentOrder.Customer == null && !string.IsNullOrWhiteSpace(CurrentOrder.ThongTinHoaDon.TenNguoiNhan))
             {
                 NguoiDung newKhachHang = new NguoiDung()
                 {
@@ -801,13 +804,14 @@ namespace Admin.Components.Pages.BanHang
                         title = "Thất bại",
                         text = "Thêm khách hàng " + CurrentOrder.ThongTinHoaDon.TenNguoiNhan + " thất bại."
                     });
+                    IsConfirmingOrder = false;
                     return;
                 }
             }
 
             HoaDonDTO hoaDonMoi = new HoaDonDTO
             {
-                KhachHangId = CurrentOrder.Customer.Id,
+                KhachHangId = CurrentOrder.Customer?.Id,
                 GiamGiaId = CurrentOrder.ThongTinHoaDon.GiamGiaId,
 
                 TrangThai = new List<string>() { "Tạo Đơn Hàng", "Hoàn Thành" },
@@ -833,12 +837,15 @@ namespace Admin.Components.Pages.BanHang
 
                     if (result2 == null)
                     {
+                        result.TrangThai = new List<string>() { "Tạo Đơn Hàng", "Đã Hủy" };
+                        await apiService.PutAsync<HoaDon>("HoaDon", result);
                         await JS.InvokeVoidAsync("Swal.fire", new
                         {
                             icon = "warning",
                             title = "Thất bại",
                             text = "Thêm chi tiết hóa đơn thất bại."
                         });
+                        IsConfirmingOrder = false;
                         return;
                     }
                 }
@@ -851,7 +858,6 @@ namespace Admin.Components.Pages.BanHang
                 });
 
                 RemoveOrder(CurrentOrderIndex);
-                _CustomerPay = 0;
                 StateHasChanged();
             }
             else
@@ -863,6 +869,7 @@ namespace Admin.Components.Pages.BanHang
                     text = "Có lỗi khi lưu đơn hàng."
                 });
             }
+            IsConfirmingOrder = false;
         }
 
 
@@ -925,6 +932,7 @@ namespace Admin.Components.Pages.BanHang
             var selectedTinh = TinhThanh.FirstOrDefault(t => t.Ten == Tinh);
             HuyenXa = selectedTinh?.Con ?? new List<DiaChiNhap>();
             XaPhuong = new List<DiaChiNhap>();
+            CurrentOrder.ThongTinHoaDon.QuanHuyen = CurrentOrder.ThongTinHoaDon.XaPhuongThiTran = null;
         }
 
         private void OnHuyenChanged(ChangeEventArgs e)
@@ -933,6 +941,7 @@ namespace Admin.Components.Pages.BanHang
             CurrentOrder.ThongTinHoaDon.QuanHuyen = Huyen = e.Value?.ToString();
             var selectedHuyen = HuyenXa.FirstOrDefault(h => h.Ten == Huyen);
             XaPhuong = selectedHuyen?.Con ?? new List<DiaChiNhap>();
+            CurrentOrder.ThongTinHoaDon.XaPhuongThiTran = null;
         }
 
         private void OnXaPhuongChanged(ChangeEventArgs e)

@@ -141,7 +141,7 @@ namespace Admin.Components.Pages.KhachHang
                     builder.OpenElement(62, "tr");
 
                     builder.OpenElement(63, "td");
-                    builder.AddContent(64, index + 1);
+                    builder.AddContent(64, (currentPage - 1) * pageSize + index + 1);
                     builder.CloseElement();
 
                     builder.OpenElement(65, "td");
@@ -523,14 +523,15 @@ namespace Admin.Components.Pages.KhachHang
 
                 if (confirm.IsConfirmed)
                 {
-                    khachHang.TrangThai = !khachHang.TrangThai;
-                    var rs = await apiService.PutAsync<API.Models.KhachHang>("KhachHang", _mapper.Map<API.Models.KhachHang>(khachHang));
+                    var doiKhachHang = _mapper.Map<API.Models.KhachHang>(khachHang);
+                    doiKhachHang.TrangThai = !doiKhachHang.TrangThai;
+                    var rs = await apiService.PutAsync<API.Models.KhachHang>("KhachHang", doiKhachHang);
                     if (rs)
                     {
                         var original = khachHangs.FirstOrDefault(n => n.Id == khachHang.Id);
                         if (original != null)
                         {
-                            original.TrangThai = khachHang.TrangThai;
+                            original.TrangThai = doiKhachHang.TrangThai;
                         }
                         ApplyFilter();
                         await JS.InvokeVoidAsync("Swal.fire", new
@@ -569,7 +570,6 @@ namespace Admin.Components.Pages.KhachHang
                     text = "Hhách hàng không tồn tại",
                     confirmButtonText = "OK"
                 });
-                throw;
             }
         }
     }

@@ -71,7 +71,7 @@ namespace Admin.Components.Pages.KhachHang
             await JS.InvokeVoidAsync("Swal.fire", ok
                 ? new { icon = "success", title = "Thành công", text = (isEdit ? "Sửa" : "Thêm") + " khách hàng thành công." }
                 : new { icon = "warning", title = "Lỗi!", text = "Có lỗi khi lưu khách hàng." });
-            await CloseModel();
+            if (ok) await CloseModel();
         }
 
         protected override void OnParametersSet()

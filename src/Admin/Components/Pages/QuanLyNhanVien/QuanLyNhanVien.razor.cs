@@ -155,7 +155,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 {
                     builder.OpenElement(69, "tr");
                     builder.OpenElement(70, "td");
-                    builder.AddContent(71, index + 1);
+                    builder.AddContent(71, (currentPage - 1) * pageSize + index + 1);
                     builder.CloseElement();
                     builder.AddMarkupContent(72, "\r\n                                    ");
                     builder.OpenElement(73, "td");
@@ -544,14 +544,15 @@ namespace Admin.Components.Pages.QuanLyNhanVien
 
                 if (response.IsConfirmed)
                 {
-                    nhanVien.TrangThai = !nhanVien.TrangThai;
+                    var doiNhanVien = _mapper.Map<NhanVien>(nhanVien);
+                    doiNhanVien.TrangThai = !doiNhanVien.TrangThai;
                    
-                    var success = await apiService.PutAsync<NhanVien>("NhanVien", _mapper.Map<NhanVien>(nhanVien));
+                    var success = await apiService.PutAsync<NhanVien>("NhanVien", doiNhanVien);
                     if (success)
                     {
                         var nvInList = nhanViens.FirstOrDefault(n => n.Id == nhanVien.Id);
                         if (nvInList != null)
-                            nvInList.TrangThai = nhanVien.TrangThai;
+                            nvInList.TrangThai = doiNhanVien.TrangThai;
 
                         ApplyFilter();
                         await JS.InvokeVoidAsync("Swal.fire", new
@@ -590,7 +591,6 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                     text = "Nhân viên không tồn tại",
                     confirmButtonText = "OK"
                 });
-                throw;
             }
         }
     }

@@ -152,6 +152,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                             title = "Lỗi!",
                             text = "Có lỗi khi lưu nhân viên.",
                         });
+                        return;
                     }
                 }
                 else
@@ -163,7 +164,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                         text = "Nhân viên không tồn tại",
                         confirmButtonText = "OK"
                     });
-                    CloseModel();
+                    await CloseModel();
                     return;
                 }
             }
@@ -178,8 +179,8 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                     NgaySinh = currentnhanvien.NgaySinh,
                 };
                 var resultnd = await apiService.PostAsync<NguoiDung, NguoiDung>("NguoiDung", _mapper.Map<NguoiDung>(nd));
-                currentnhanvien.NguoiDungId = resultnd.Id;
-                var resultnv = await apiService.PostAsync<NhanVien, NhanVien>("NhanVien", _mapper.Map<NhanVien>(currentnhanvien));
+                currentnhanvien.NguoiDungId = resultnd?.Id ?? Guid.Empty;
+                var resultnv = resultnd == null ? null : await apiService.PostAsync<NhanVien, NhanVien>("NhanVien", _mapper.Map<NhanVien>(currentnhanvien));
                 if (resultnd != null&&resultnv != null)
                 {
                     await JS.InvokeVoidAsync("Swal.fire", new
@@ -197,9 +198,10 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                         title = "Lỗi!",
                         text = "Có lỗi khi lưu nhân viên.",
                     });
+                    return;
                 }
             }
-            CloseModel();
+            await CloseModel();
         }
         protected override async Task OnParametersSetAsync()
         {

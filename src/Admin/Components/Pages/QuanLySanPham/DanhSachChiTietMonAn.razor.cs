@@ -126,6 +126,11 @@ namespace Admin.Components.Pages.QuanLySanPham
                 if (monAn != null)
                 {
                     var success = await apiService.PutAsync<MonAn>("MonAn", monAn);
+                    if (!success)
+                    {
+                        ShowMessage("Lỗi khi cập nhật món ăn!", false);
+                        return;
+                    }
                     isEditMode = false;
                     originalMonAn = new MonAn
                     {
@@ -287,13 +292,13 @@ namespace Admin.Components.Pages.QuanLySanPham
                         var result = await apiService.PostAsync<ChiTietMonAn, ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
                         
                         // Thêm ảnh mới nếu có
-                        if (chiTiet.DanhSachAnh != null)
+                        if (chiTiet.DanhSachAnh != null && result != null)
                         {
                             foreach (var anh in chiTiet.DanhSachAnh)
                             {
                                 try
                                 {
-                                    anh.ChiTietMonAnId = chiTiet.Id;
+                                    anh.ChiTietMonAnId = result.Id;
                                     var anhResult = await apiService.PostAsync<Anh, Anh>("Anh", _mapper.Map<Anh>(anh));
                                 }
                                 catch (Exception)
