@@ -123,9 +123,10 @@ namespace Admin.Service
 
         public async Task<UploadResult?> UploadImageAsync(IBrowserFile file)
         {
-            if (!ImageExtensions.Contains(Path.GetExtension(file.Name).ToLowerInvariant())) return null;
+            var extension = Path.GetExtension(file.Name);
+            if (!ImageExtensions.Contains(extension.ToLowerInvariant())) return null;
             Directory.CreateDirectory(Folder);
-            var fileName = Guid.NewGuid() + Path.GetExtension(file.Name);
+            var fileName = Guid.NewGuid() + extension;
             await using var target = File.Create(Path.Combine(Folder, fileName));
             await file.OpenReadStream(10 * 1024 * 1024).CopyToAsync(target);
             return new UploadResult("/uploads/" + fileName, fileName);
