@@ -59,7 +59,6 @@ namespace Admin.Components.Pages.BanHang
             get => CurrentOrder?.CustomerPay ?? 0;
             set
             {
-                string test = FormatMoney(DeficitAmount);
                 CurrentOrder.CustomerPay = value;
             }
         }
@@ -784,11 +783,11 @@ namespace Admin.Components.Pages.BanHang
                     Sdt = CurrentOrder.ThongTinHoaDon.Sdt,
                 };
 
-                API.Models.KhachHang? result1 = await apiService.PostAsync<API.Models.KhachHang, API.Models.KhachHang?>("KhachHang", _mapper.Map<API.Models.KhachHang>(newKhachHang));
+                API.Models.KhachHang? resultKhachHang = await apiService.PostAsync<API.Models.KhachHang, API.Models.KhachHang?>("KhachHang", _mapper.Map<API.Models.KhachHang>(newKhachHang));
 
-                if (result1 != null)
+                if (resultKhachHang != null)
                 {
-                    CurrentOrder.Customer = _mapper.Map<KhachHangDTO>(result1);
+                    CurrentOrder.Customer = _mapper.Map<KhachHangDTO>(resultKhachHang);
                     await JS.InvokeVoidAsync("Swal.fire", new
                     {
                         icon = "success",
@@ -824,18 +823,18 @@ namespace Admin.Components.Pages.BanHang
 
             if (result != null)
             {
-                foreach (ChiTietMonAnDTO valuePair in CurrentOrder.Products)
+                foreach (ChiTietMonAnDTO product in CurrentOrder.Products)
                 {
                     var chiTietHoaDon = new HoaDonChiTietDTO
                     {
-                        MonAnId = valuePair.MonAnId,
+                        MonAnId = product.MonAnId,
                         HoaDonId = result.Id,
-                        Soluong = valuePair.SoLuongDat,
-                        ThanhTien = valuePair.GiaGiam * valuePair.SoLuongDat,
+                        Soluong = product.SoLuongDat,
+                        ThanhTien = product.GiaGiam * product.SoLuongDat,
                     };
-                    HoaDonChiTiet? result2 = await apiService.PostAsync<HoaDonChiTiet, HoaDonChiTiet?>("HoaDonChiTiet", _mapper.Map<HoaDonChiTiet>(chiTietHoaDon));
+                    HoaDonChiTiet? resultChiTiet = await apiService.PostAsync<HoaDonChiTiet, HoaDonChiTiet?>("HoaDonChiTiet", _mapper.Map<HoaDonChiTiet>(chiTietHoaDon));
 
-                    if (result2 == null)
+                    if (resultChiTiet == null)
                     {
                         result.TrangThai = new List<string>() { "Tạo Đơn Hàng", "Đã Hủy" };
                         await apiService.PutAsync<HoaDon>("HoaDon", result);
