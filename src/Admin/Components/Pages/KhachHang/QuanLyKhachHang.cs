@@ -428,14 +428,14 @@ namespace Admin.Components.Pages.KhachHang
 
         private void ApplyFilter()
         {
-            var filtered = khachHangs.Where(nv =>
+            var filtered = khachHangs.Where(kh =>
                 (string.IsNullOrEmpty(searchTerm) ||
-                 (nv.HoTen ?? "").Contains(searchTerm, StringComparison.OrdinalIgnoreCase) ||
-                 (nv.Sdt ?? "").Contains(searchTerm, StringComparison.OrdinalIgnoreCase) ||
-                 (nv.Gmail ?? "").Contains(searchTerm, StringComparison.OrdinalIgnoreCase)) &&
+                 (kh.HoTen ?? "").Contains(searchTerm, StringComparison.OrdinalIgnoreCase) ||
+                 (kh.Sdt ?? "").Contains(searchTerm, StringComparison.OrdinalIgnoreCase) ||
+                 (kh.Gmail ?? "").Contains(searchTerm, StringComparison.OrdinalIgnoreCase)) &&
                 (string.IsNullOrEmpty(statusFilter) ||
-                 (statusFilter == "true" && nv.TrangThai) ||
-                 (statusFilter == "false" && !nv.TrangThai))
+                 (statusFilter == "true" && kh.TrangThai) ||
+                 (statusFilter == "false" && !kh.TrangThai))
             ).ToList();
 
             totalCount = filtered.Count;

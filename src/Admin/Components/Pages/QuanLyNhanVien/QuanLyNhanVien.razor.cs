@@ -18,7 +18,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
     public class QuanLyNhanVien : ComponentBase
     {
         private List<NhanVienDTO> nhanViens = new();
-        private List<NhanVienDTO> filteredKhachHangs = new();
+        private List<NhanVienDTO> filteredNhanViens = new();
         private NhanVienDTO selectednhanvien = new();
 
         private string searchTerm = "";
@@ -149,9 +149,9 @@ namespace Admin.Components.Pages.QuanLyNhanVien
             builder.AddAttribute(66, "class", "table table-hover");
             builder.AddMarkupContent(67, "<thead class=\"table-dark\"><tr><th>STT</th>\r\n                            <th>Họ tên</th>\r\n                            <th>Ngày sinh</th>\r\n                            <th>Số điện thoại</th>\r\n                            <th>Email</th>\r\n                            <th>Chức vụ</th>\r\n                            <th>Ngày vào làm</th>\r\n                            <th>Trạng thái</th>\r\n                            <th>Thao tác</th></tr></thead>\r\n                    ");
             builder.OpenElement(68, "tbody");
-            if (filteredKhachHangs.Any())
+            if (filteredNhanViens.Any())
             {
-                foreach (var (nhanvien, index) in filteredKhachHangs.Select((nv, i) => (nv, i)))
+                foreach (var (nhanvien, index) in filteredNhanViens.Select((nv, i) => (nv, i)))
                 {
                     builder.OpenElement(69, "tr");
                     builder.OpenElement(70, "td");
@@ -469,7 +469,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
 
             if (currentPage > totalPages) currentPage = 1;
 
-             filteredKhachHangs = filtered
+             filteredNhanViens = filtered
                 .Skip((currentPage - 1) * pageSize)
                 .Take(pageSize)
                 .ToList();
