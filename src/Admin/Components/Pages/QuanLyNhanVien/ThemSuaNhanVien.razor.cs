@@ -53,7 +53,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
         {
             if (string.IsNullOrWhiteSpace(currentnhanvien.Ten)||string.IsNullOrWhiteSpace(currentnhanvien.Ho))
             {
-                string title = isEdit ==true? "Sửa" : "Thêm"; ;
+                string title = isEdit ? "Sửa" : "Thêm";
                 await JS.InvokeVoidAsync("Swal.fire", new
                 {
                     icon = "warning",
@@ -65,7 +65,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
             }
             if (Regex.IsMatch(currentnhanvien.Ten, @"[\d]|[^\p{L}\s]") || Regex.IsMatch(currentnhanvien.Ho, @"[\d]|[^\p{L}\s]"))
             {
-                string title = isEdit ==true? "Sửa" : "Thêm"; ;
+                string title = isEdit ? "Sửa" : "Thêm";
                 await JS.InvokeVoidAsync("Swal.fire", new
                 {
                     icon = "warning",
@@ -77,7 +77,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
             }
             if (!string.IsNullOrWhiteSpace(currentnhanvien.Sdt) && !Regex.IsMatch(currentnhanvien.Sdt, @"^(0|\+84)[0-9]{9}$"))
             {
-                string title = isEdit ==true? "Sửa" : "Thêm"; ;
+                string title = isEdit ? "Sửa" : "Thêm";
                 await JS.InvokeVoidAsync("Swal.fire", new
                 {
                     icon = "warning",
@@ -89,7 +89,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
             }
             if (!string.IsNullOrWhiteSpace(currentnhanvien.Gmail) && !Regex.IsMatch(currentnhanvien.Gmail, @"^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[a-zA-Z]{2,}$"))
             {
-                string title = isEdit ==true? "Sửa" : "Thêm"; ;
+                string title = isEdit ? "Sửa" : "Thêm";
                 await JS.InvokeVoidAsync("Swal.fire", new
                 {
                     icon = "warning",
@@ -117,7 +117,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 return;
             }
 
-            if (isEdit==true)
+            if (isEdit)
             {
                 if (nv != null)
                 {
@@ -131,9 +131,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                         NgaySinh = currentnhanvien.NgaySinh
                     };
                     var result = await apiService.PutAsync<NguoiDung>("NguoiDung", _mapper.Map<NguoiDung>(nd));
-                    bool ok;
-                  var nv =  await apiService.PutAsync<NhanVien>("NhanVien", _mapper.Map<NhanVien>(currentnhanvien));
-                    ok = nv;
+                    bool ok = await apiService.PutAsync<NhanVien>("NhanVien", _mapper.Map<NhanVien>(currentnhanvien));
                     if (result&&ok)
                     {
                         Console.WriteLine(currentnhanvien.NgaySinh);
@@ -205,7 +203,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
         }
         protected override async Task OnParametersSetAsync()
         {
-            if (isEdit==true)
+            if (isEdit)
             {
                 currentnhanvien = new NhanVienDTO
                 {
