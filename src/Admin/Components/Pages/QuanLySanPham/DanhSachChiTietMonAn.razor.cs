@@ -203,7 +203,7 @@ namespace Admin.Components.Pages.QuanLySanPham
                         {
                             try
                             {
-                                var anhResult = await apiService.PostAsync<Anh, Anh>("Anh", _mapper.Map<Anh>(anh));
+                                await apiService.PostAsync<Anh, Anh>("Anh", _mapper.Map<Anh>(anh));
                             }
                             catch (Exception)
                             {
@@ -247,7 +247,7 @@ namespace Admin.Components.Pages.QuanLySanPham
                         {
                             try
                             {
-                                var anhResult = await apiService.PostAsync<Anh, Anh>("Anh", _mapper.Map<Anh>(anh));
+                                await apiService.PostAsync<Anh, Anh>("Anh", _mapper.Map<Anh>(anh));
                             }
                             catch (Exception)
                             {
@@ -299,7 +299,7 @@ namespace Admin.Components.Pages.QuanLySanPham
                                 try
                                 {
                                     anh.ChiTietMonAnId = result.Id;
-                                    var anhResult = await apiService.PostAsync<Anh, Anh>("Anh", _mapper.Map<Anh>(anh));
+                                    await apiService.PostAsync<Anh, Anh>("Anh", _mapper.Map<Anh>(anh));
                                 }
                                 catch (Exception)
                                 {
