@@ -525,7 +525,7 @@ namespace Admin.Components.Pages.GiamGia
         private string GetVoucherStatus(GiamGiaDTO voucher)
         {
             if (!voucher.TrangThai) return "draft";
-            if (voucher.NgayKetThuc < DateTime.Now.ToLocalTime()) return "expired";
+            if (voucher.NgayKetThuc < DateTime.Now) return "expired";
             return "active";
         }
 
