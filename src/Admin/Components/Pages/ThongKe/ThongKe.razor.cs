@@ -407,7 +407,7 @@ namespace Admin.Components.Pages.ThongKe
                 };
                 Console.WriteLine($"Loaded {hoaDons?.Count} HoaDon records.");
                 Console.WriteLine($"Loaded {hoaDonChiTiets?.Count} HoaDonChiTiet records.");
-                Console.WriteLine($"Loaded {chitietmonAns.Count} GiayChiTiet records.");
+                Console.WriteLine($"Loaded {chitietmonAns.Count} ChiTietMonAn records.");
                 monans2 = chitietmonAns
            .GroupBy(x => x.MonAnId)
            .Select(group =>
@@ -567,19 +567,19 @@ namespace Admin.Components.Pages.ThongKe
                                && e.hoaDonChiTiet.TrangThai)
                       .Select(e => new
                       {
-                          TenGiay = e.chitietmonAn.Ten,
+                          TenMonAn = e.chitietmonAn.Ten,
                           DuongDanAnh = e.chitietmonAn.Anhs.FirstOrDefault()?.DuongDan ?? "",
                           Gia = e.hoaDonChiTiet.ThanhTien,
-                          kc = e.chitietmonAn.TheLoai,
+                          TheLoai = e.chitietmonAn.TheLoai,
                           SoLuong = e.hoaDonChiTiet.Soluong,
                       })
-                      .GroupBy(x => x.TenGiay)
+                      .GroupBy(x => x.TenMonAn)
                       .Select(g => new DanhSachSanPhamBanChay
                       {
                           TenSanPham = g.Key,
                           Anh = g.First().DuongDanAnh,
                           GiaTien = g.Sum(x => x.Gia),
-                          TheLoai = string.Join(", ", g.Select(x => x.kc).Distinct()),
+                          TheLoai = string.Join(", ", g.Select(x => x.TheLoai).Distinct()),
                           SoLuong = g.Sum(x => x.SoLuong)
 
                       })
